@@ -1,0 +1,19 @@
+using UnityEngine;
+using System;
+
+public class LockDoorTrigScript : MonoBehaviour {
+	void OnTriggerEnter(Collider other) {
+		// Only a ball that is Active can finish the level. The ball that touched the door succeeds
+		// and every other ball is put in Delay, so a second ball entering the trigger cannot
+		// complete the level again.
+		if ((other.tag.Equals("Ball")) && (other.GetComponent<BallScript>().GetBallState() == BallState.Active)) {
+			GameObject[] ballList = GameObject.FindGameObjectsWithTag("Ball");
+			foreach (GameObject thisBall in ballList) {
+				BallState stateToSet = (thisBall == other.gameObject) ? BallState.Success : BallState.Delay;
+				thisBall.GetComponent<BallScript>().SetBallState(stateToSet);
+			}
+
+			CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>().levelComplete();
+		}
+	}
+}
