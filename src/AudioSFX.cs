@@ -56,5 +56,18 @@ public enum AudioSFX
 	NanoShocked1,
 	NanoShocked2,
 	
-	ElectricBolt
+	ElectricBolt,
+	
+	NanoSpeech1,
+	NanoSpeech2,
+	NanoSpeech3,
+	NanoSpeech4,
+	NanoSpeech5,
+	NanoSpeech6,
+	
+	StarDrip1,
+	StarDrip2,
+	StarDrip3,
+	StarDrip4,
+	StarDrip5
 }

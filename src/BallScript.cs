@@ -59,7 +59,7 @@ public class BallScript : MonoBehaviour {
 		ballMesh.transform.localScale = Vector3.one;
 	}
 
-	void Destroy() {
+	void OnDestroy() {
 		Destroy(floorHelper);
 	}
 
@@ -233,9 +233,9 @@ public class BallScript : MonoBehaviour {
 			// seconds destroys the ball.
 			if (timeBeingShocked > 0) {
 				if (timeBeingShocked > maxtimeBeingShocked) {
-					// Random.Range with ints excludes the upper bound, so this picks LaserCrash1
+					// Random.Range with ints excludes the upper bound, so this picks NanoShocked0
 					// or the value right after it.
-					SFXControllerScript.instance.playSFX((AudioSFX)((int)AudioSFX.LaserCrash1 + Random.Range(0, 2)), audio);
+					SFXControllerScript.instance.playSFX((AudioSFX)((int)AudioSFX.NanoShocked0 + Random.Range(0, 2)), audio);
 					SetBallState(BallState.Frazzling);
 					timeBeingShocked = 0;
 				}else {

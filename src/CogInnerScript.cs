@@ -526,7 +526,7 @@ public class CogInnerScript : MonoBehaviour
 		
 		// When going inactive, children are toggled 2 s later so the folding doors can close
 		// first; otherwise the toggle is immediate.
-		toggleCogObjects(levelState != LevelState.Inactive, wasInactiveState ? 2.0f : 0.0f);
+		StartCoroutine(toggleCogObjects(levelState != LevelState.Inactive, wasInactiveState ? 2.0f : 0.0f));
 	}
 	
 	private IEnumerator toggleCogObjects(bool newState, float delayBeforeToggle = 0.0f)
@@ -843,9 +843,9 @@ public class CogInnerScript : MonoBehaviour
 				// just give a little grace period to make it fair
 				if (hasPlayedExpiredSFX == 1 && getGameTimeElapsed() >= (starExpiryTime + 1.0f))
 				{
-					// Relies on the enum value after LevelWrong being the other wrong-level sound.
+					// Relies on the enum value after NanoSad1 being the other wrong-level sound.
 					// Random.Range with ints excludes the upper bound, so the offset is 0 or 1.
-					AudioSFX levelWrongSFX = AudioSFX.LevelWrong + Random.Range(0, 2);
+					AudioSFX levelWrongSFX = AudioSFX.NanoSad1 + Random.Range(0, 2);
 					SFXControllerScript.instance.playSFX(levelWrongSFX);
 					hasPlayedExpiredSFX = 2;
 				}
@@ -1106,8 +1106,8 @@ public class CogInnerScript : MonoBehaviour
 		// Process new level:
 		// Hide all level cogs except current one
 		for (int i = 0; i < CogSelectCameraScript.levelCogs.Length; i ++)
-			CogSelectCameraScript.setLevelCogMode(CogSelectCameraScript.levelCogs[i], i == currentCog	? CogSelectCameraScript.LevelCogMode.Active
-																						  			: CogSelectCameraScript.LevelCogMode.IdleNoRotation);
+			CogSelectCameraScript.setLevelCogMode(CogSelectCameraScript.levelCogs[i], i == currentCog	? CogSelectCameraScript.LevelCogMode.InGame
+																						  			: CogSelectCameraScript.LevelCogMode.Disabled);
 		
 		// set parent to the desired cog and put it in position
 		newLevel.transform.parent = CogSelectCameraScript.levelCogs[currentCog].transform;

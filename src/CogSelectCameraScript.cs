@@ -336,10 +336,10 @@ public class CogSelectCameraScript : MonoBehaviour {
 		CogGameplayCameraScript.currentCog = cogNum;
 		instance.animateOut();
 		
-		// The tutorial is taken only for layer 0 cog 0 with tap-hold controls, and only if it has
+		// The tutorial is taken only for layer 0 cog 0 with button controls, and only if it has
 		// not been shown before.
-		SceneLoader.changeCameraScript((currentLock == 0 && cogNum == 0 && (int)GameSaveManager.getControlMethod() == (int)ControlMethod.ControlMethodTapHold && !GameSaveManager.hasTutorialAlreadyBeenShown())
-			? SceneLoader.CameraScript.Tutorial : SceneLoader.CameraScript.CogGame);
+		SceneLoader.changeCameraScript((currentLock == 0 && cogNum == 0 && (int)GameSaveManager.getControlMethod() == (int)CogInnerScript.InputType.Buttons && !GameSaveManager.hasTutorialAlreadyBeenShown())
+			? SceneLoader.CameraScript.Tutorial : SceneLoader.CameraScript.CogGameplay);
 	}
 	
 	void Update (){

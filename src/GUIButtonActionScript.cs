@@ -404,7 +404,7 @@ public class GUIButtonActionScript : MonoBehaviour {
 			GameObject.Find("CogGameplayStartButton").GetComponent<UIButton>().isEnabled = false;
 			SFXControllerScript.instance.playSFX(AudioSFX.ButtonPressedBack);
 			CogInnerScript flatCogScript = CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>();
-			flatCogScript.openFoldingDoors(false, 0.0f);
+			StartCoroutine(flatCogScript.openFoldingDoors(false, 0.0f));
 			SceneLoader.changeCameraScript(SceneLoader.CameraScript.CogSelect);
 		} else if (this.buttonId.Equals("CogGameplayStart")) {
 			GameObject TAButton = GameObject.Find ("CogGameplayTimeAttackButton");
@@ -489,7 +489,7 @@ public class GUIButtonActionScript : MonoBehaviour {
 			PauseMenuCameraScript.instance.animateOut();
 			
 			CogInnerScript flatCogScript = CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>();
-			flatCogScript.openFoldingDoors(false, 0.0f);
+			StartCoroutine(flatCogScript.openFoldingDoors(false, 0.0f));
 			SceneLoader.changeCameraScript(SceneLoader.CameraScript.CogSelect);
 		} else if (this.buttonId.Equals("PauseMenuTouchButtons")) {
 			SFXControllerScript.instance.playSFX(AudioSFX.ButtonPressed);

@@ -655,9 +655,9 @@ public class LevelCompleteCameraScript : MonoBehaviour
 						SkeletonAnimation animation = CogGameplayCameraScript.ballGuy.GetComponent<SkeletonAnimation>();
 						animation.state.TimeScale = 1f;						
 						
-						// Relies on the star sound values sitting in order after StarSpouting, one
+						// Relies on the star sound values sitting in order from Nano0Stars, one
 						// for each star count from 0 to 3.
-						int soundId = (int)AudioSFX.StarSpouting + numOfStarsCollected;
+						int soundId = (int)AudioSFX.Nano0Stars + numOfStarsCollected;
 						SFXControllerScript.instance.playSFX((AudioSFX)soundId, CogGameplayCameraScript.ballGuy.audio, 1f);
 						
 						MusicControllerScript.instance.playMusic(AudioMusic.InGame, false);

@@ -142,7 +142,7 @@ public class LoadingScreenCameraScript : MonoBehaviour {
 		}
 
 		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) {
-			GUIButtonActionScript.ForceClick("LoadingScreenCancelButton");
+			GUIButtonActionScript.ForceClick("LoadingScreenCancel");
 		}
 		
 		GameObject spinningIndicator = GameObject.Find("LoadingScreenSpinningIndicator");

@@ -4,12 +4,12 @@ using System;
 public class LockDoorTrigScript : MonoBehaviour {
 	void OnTriggerEnter(Collider other) {
 		// Only a ball that is Active can finish the level. The ball that touched the door succeeds
-		// and every other ball is put in Delay, so a second ball entering the trigger cannot
+		// and every other ball is put in FadingOut, so a second ball entering the trigger cannot
 		// complete the level again.
 		if ((other.tag.Equals("Ball")) && (other.GetComponent<BallScript>().GetBallState() == BallState.Active)) {
 			GameObject[] ballList = GameObject.FindGameObjectsWithTag("Ball");
 			foreach (GameObject thisBall in ballList) {
-				BallState stateToSet = (thisBall == other.gameObject) ? BallState.Success : BallState.Delay;
+				BallState stateToSet = (thisBall == other.gameObject) ? BallState.InLock : BallState.FadingOut;
 				thisBall.GetComponent<BallScript>().SetBallState(stateToSet);
 			}
 

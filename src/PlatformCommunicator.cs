@@ -303,7 +303,7 @@ public class PlatformCommunicator : MonoBehaviour {
 		}
 	}
 	
-	void Destroy() {		
+	void OnDestroy() {		
 		ajc.CallStatic("endAnalytics");
 		if (IsIAPAvailable()) {
 			OpenIAB.unbindService();

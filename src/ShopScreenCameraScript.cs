@@ -163,7 +163,7 @@ public class ShopScreenCameraScript : MonoBehaviour {
         // GetKey on joystick button 7 is true on every frame it is held, unlike GetKeyUp for
         // Escape, so holding it clicks Back repeatedly.
         if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) {
-            GUIButtonActionScript.ForceClick("ShopScreenBackButton");
+            GUIButtonActionScript.ForceClick("ShopScreenBack");
         }
     }
 

@@ -420,9 +420,9 @@ public class TitleScreenCameraScript : MonoBehaviour
 		}
 		// This is called when the Level Pack GUI Button gets clicked
 		SceneLoader.changeCameraScript(SceneLoader.CameraScript.AreYouSureScreen);
-		// Relies on the PurchaseLevelPack modes being consecutive: pack 1 maps to
-		// PurchaseLevelPack1.
-		AreYouSureCameraScript.AreYouSureMode newMode = AreYouSureCameraScript.AreYouSureMode.PurchaseLevelPack1 + levelPackNumber - 1;
+		// Relies on the LevelPack*Purchase modes being consecutive: pack 1 maps to
+		// LevelPack1Purchase.
+		AreYouSureCameraScript.AreYouSureMode newMode = AreYouSureCameraScript.AreYouSureMode.LevelPack1Purchase + levelPackNumber - 1;
 		AreYouSureCameraScript.setMode(newMode);
 		
 		// Save the fact that the user is aware that we're creating transactions for them

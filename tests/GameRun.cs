@@ -1,0 +1,29 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Tests;
+
+/// <summary>
+/// Starts the built player as a child process with its own PlayerPrefs file, feeds it player
+/// commands and returns what it printed.
+/// </summary>
+public class GameRun {
+	public readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+
+	public string Play (params string[] commands) {
+		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll")) {
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			WorkingDirectory = AppContext.BaseDirectory
+		};
+		info.Environment["PLAYERPREFS_PATH"] = prefsPath;
+		using var process = Process.Start(info);
+		var error = process.StandardError.ReadToEndAsync();
+		var output = process.StandardOutput.ReadToEndAsync();
+		process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+		process.StandardInput.Close();
+		Assert.True(process.WaitForExit(120000), "the player did not quit");
+		string printed = output.Result + error.Result;
+		Assert.DoesNotContain("[exception]", printed);
+		return printed;
+	}
+}
