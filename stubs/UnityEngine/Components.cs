@@ -25,7 +25,6 @@ namespace UnityEngine {
 		internal AnimationClip clip;
 		internal bool playing, fresh;
 		public float time, speed = 1;
-		public string name { get { return clip.name; } }
 		public float length { get { return clip.length; } }
 		public float normalizedTime {
 			get { return clip.length > 0 ? time / clip.length : 0; }
@@ -48,7 +47,6 @@ namespace UnityEngine {
 		}
 		public AnimationClipState this[string name] { get { AnimationClipState s; States.TryGetValue(name, out s); return s; } }
 		public bool isPlaying { get { foreach (AnimationClipState s in States.Values) if (s.playing) return true; return false; } }
-		public bool IsPlaying (string name) { AnimationClipState s = this[name]; return s != null && s.playing; }
 		public bool Play (string name) {
 			AnimationClipState s = this[name];
 			if (s == null) { Debug.LogWarning("The animation state " + name + " could not be played because it couldn't be found!"); return false; }
@@ -103,6 +101,7 @@ namespace UnityEngine {
 		public bool isPlaying { get { return playing; } }
 		public void Play () {
 			if (clip == null) return;
+			if (!enabled || !go.activeInHierarchy) { Debug.LogWarning("Can not play a disabled audio source"); return; }
 			if (!paused) pos = 0;
 			playing = true;
 			paused = false;
@@ -117,7 +116,7 @@ namespace UnityEngine {
 		internal override void OnCloned () { playing = paused = false; pos = 0; }
 		internal void Tick (float dt) {
 			if (!playing) return;
-			if (!live || clip == null) { playing = false; return; }
+			if (!enabled || !go.activeInHierarchy || clip == null) { playing = false; return; }
 			pos += dt * Math.Abs(pitch);
 			if (!loop && pos >= clip.length) { playing = false; pos = 0; }
 		}
@@ -148,7 +147,6 @@ namespace UnityEngine {
 		public Vector3 relativeVelocity { get; internal set; }
 		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.rigidbody; } }
 	}
 
 	public static class Physics {
@@ -167,7 +165,7 @@ namespace UnityEngine {
 	// Scene data: "name[:texture]" where texture is a Texture spec.
 	public class Material : Object {
 		public Color color = Color.white;
-		public Shader shader;
+		public Shader shader = Shader.Find("Diffuse");
 		public Texture mainTexture { get; set; }
 		public Material (string spec) {
 			int i = spec.IndexOf(':');
@@ -214,7 +212,6 @@ namespace UnityEngine {
 		bool instanced;
 
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { mats = new Material[] { value }; } }
-		public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
 		// As in Unity, reading material(s) gives this renderer its own copies.
 		public Material material { get { Instance(); return sharedMaterial; } set { mats = new Material[] { value }; instanced = true; } }
 		public Material[] materials { get { Instance(); return mats; } set { mats = value; instanced = true; } }

@@ -247,13 +247,13 @@ namespace UnityEngine {
 			return n;
 		}
 
-		// Unity copies serialized fields (public or [SerializeField]); the engine's own state and
-		// auto-property backing fields are copied too.
+		// Like Unity, public fields are copied (not [NonSerialized] ones); so are the engine's own
+		// state and auto-property backing fields.
 		static void CopyFields (object from, object to, Dictionary<object, object> map) {
 			for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsNotSerialized || f.IsInitOnly) continue;
-					if (t.Namespace != "UnityEngine" && !f.IsPublic && !f.IsDefined(typeof(SerializeField)) && !f.Name.Contains("k__BackingField")) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+					if (t.Namespace != "UnityEngine" && !f.IsPublic && !f.Name.Contains("k__BackingField")) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 		}

@@ -20,22 +20,15 @@ namespace UnityEngine {
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator != (Object a, Object b) { return !(a == b); }
-		public override bool Equals (object o) { return o is Object ob ? this == ob : o == null && IsNull(this); }
+		public override bool Equals (object o) { return ReferenceEquals(this, o) || o == null && IsNull(this); }
 		public override int GetHashCode () { return base.GetHashCode(); }
 		public override string ToString () { return name + " (" + GetType().FullName + ")"; }
 		internal Object ShallowCopy () { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate (Object original) { return Engine.Clone(original); }
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation) {
-			Object o = Engine.Clone(original);
-			Transform t = o is GameObject g ? g.transform : o is Component c ? c.transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
 		public static void Destroy (Object o) { if (!IsNull(o)) Engine.toDestroy.Add(o); }
 		public static void DontDestroyOnLoad (Object o) {}
 		public static Object[] FindObjectsOfType (Type type) { return Engine.FindObjects(type); }
-		public static Object FindObjectOfType (Type type) { Object[] all = Engine.FindObjects(type); return all.Length > 0 ? all[0] : null; }
 	}
 
 	public sealed class GameObject : Object {
@@ -84,23 +77,12 @@ namespace UnityEngine {
 			foreach (Component c in components) if (c is T t) r.Add(t);
 			return r.ToArray();
 		}
-		public T GetComponentInChildren<T> () {
-			if (!activeInHierarchy) return default(T);
-			T t = GetComponent<T>();
-			if (t != null) return t;
-			foreach (Transform ch in _transform.kids) {
-				t = ch.go.GetComponentInChildren<T>();
-				if (t != null) return t;
-			}
-			return default(T);
-		}
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) {
 			List<T> r = new List<T>();
 			Engine.Collect(this, includeInactive, g => r.AddRange(g.GetComponents<T>()));
 			return r.ToArray();
 		}
 		public T AddComponent<T> () where T : Component { return (T)Engine.Add(this, typeof(T)); }
-		public Component AddComponent (Type type) { return Engine.Add(this, type); }
 
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -121,7 +103,6 @@ namespace UnityEngine {
 				if (g.tag == tag && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject FindWithTag (string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag (string tag) {
 			return Engine.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
@@ -135,9 +116,6 @@ namespace UnityEngine {
 		public Transform transform { get { return go._transform; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public T GetComponent<T> () { return go.GetComponent<T>(); }
-		public Component GetComponent (Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T> () { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T> () { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 
 		public AudioSource audio { get { return go.audio; } }
@@ -163,7 +141,6 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		public Coroutine StartCoroutine (IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopAllCoroutines () { Engine.StopCoroutines(this); }
 	}
 
 	public class YieldInstruction {}
@@ -191,6 +168,4 @@ namespace UnityEngine {
 	}
 
 	public sealed class ExecuteInEditModeAttribute : Attribute {}
-	public sealed class SerializeField : Attribute {}
-	public sealed class HideInInspector : Attribute {}
 }

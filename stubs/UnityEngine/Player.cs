@@ -35,8 +35,19 @@ namespace UnityEngine {
 
 		static bool ButtonEnabled (GameObject g) {
 			foreach (Component c in g.components)
-				if (c.GetType().Name == "UIButton") return (bool)c.GetType().GetProperty("isEnabled").GetValue(c);
+				if (c.GetType().Name == "UIButton" && !(bool)c.GetType().GetProperty("isEnabled").GetValue(c)) {
+					Engine.Print("[player] " + g.name + " is disabled");
+					return false;
+				}
 			return true;
+		}
+
+		static bool IsA (Type t, string name) { return t != null && (t.Name == name || IsA(t.BaseType, name)); }
+
+		static bool HasCollider (GameObject g) {
+			if (g.GetComponent<Collider>() != null) return true;
+			Engine.Print("[player] " + g.name + " has no Collider");
+			return false;
 		}
 
 		static void Run (List<string> tk) {
@@ -78,13 +89,13 @@ namespace UnityEngine {
 				break;
 			case "trigger":
 				GameObject other = Find(tk[3], false);
-				if ((g = Find(tk[2], false)) == null || other == null) break;
+				if ((g = Find(tk[2], false)) == null || other == null || !HasCollider(other)) break;
 				string message = tk[1] == "enter" ? "OnTriggerEnter" : tk[1] == "stay" ? "OnTriggerStay" : "OnTriggerExit";
 				Engine.SendAll(g, message, other.GetComponent<Collider>());
 				break;
 			case "collide":
 				GameObject hit = Find(tk[2], false);
-				if ((g = Find(tk[1], false)) == null || hit == null) break;
+				if ((g = Find(tk[1], false)) == null || hit == null || !HasCollider(hit)) break;
 				Engine.SendAll(g, "OnCollisionEnter", new Collision { collider = hit.GetComponent<Collider>(), relativeVelocity = new Vector3(0, float.Parse(tk[3]), 0) });
 				break;
 			case "show":
@@ -104,9 +115,10 @@ namespace UnityEngine {
 				if ((g = Find(tk[1], true)) == null) break;
 				int dot = tk[2].IndexOf('.');
 				string type = tk[2].Substring(0, dot), member = tk[2].Substring(dot + 1);
-				object target = type == "GameObject" ? g : (object)g.components.FirstOrDefault(c => c.GetType().Name == type);
+				object target = type == "GameObject" ? g : (object)g.components.FirstOrDefault(c => IsA(c.GetType(), type));
 				if (target == null) { Engine.Print("[player] " + tk[1] + " has no " + type); break; }
-				Engine.Print(tk[1] + " " + tk[2] + "=" + Engine.Format(Value(target, member)));
+				foreach (string part in member.Split('.')) target = target == null ? null : Value(target, part);
+				Engine.Print(tk[1] + " " + tk[2] + "=" + Engine.Format(target));
 				break;
 			case "prefs":
 				foreach (string p in PlayerPrefs.Dump()) Engine.Print(p);

@@ -40,7 +40,9 @@ namespace UnityEngine {
 		}
 
 		internal static void Load (string scene) {
-			string path = Path.Combine(AppContext.BaseDirectory, "Scenes", scene + ".txt");
+			string dir = Path.Combine(AppContext.BaseDirectory, "Scenes"), path = Path.Combine(dir, scene + ".txt");
+			// A level without its own file loads the blank placeholder level.
+			if (!File.Exists(path) && scene.StartsWith("level")) path = Path.Combine(dir, "level-placeholder.txt");
 			if (!File.Exists(path)) { Debug.LogError("Level '" + scene + "' (" + path + ") couldn't be loaded"); return; }
 			List<KeyValuePair<int, GameObject>> stack = new List<KeyValuePair<int, GameObject>>();
 			List<GameObject> loaded = new List<GameObject>(), roots = new List<GameObject>();
@@ -48,7 +50,7 @@ namespace UnityEngine {
 			GameObject cur = null;
 			string[] lines = File.ReadAllLines(path);
 			for (int n = 0; n < lines.Length; n++) {
-				string where = scene + ".txt:" + (n + 1) + ": ";
+				string where = Path.GetFileName(path) + ":" + (n + 1) + ": ";
 				string text = lines[n].TrimStart();
 				if (text.Length == 0 || text[0] == '#') continue;
 				int indent = lines[n].Length - text.Length;

@@ -40,7 +40,6 @@ namespace UnityEngine {
 		public static float deltaTime { get { return timeScale / 60f; } }
 		public static float time { get { return (float)t; } }
 		public static float realtimeSinceStartup { get { return (float)rt; } }
-		public static int frameCount { get { return frames; } }
 		internal static void Advance () { frames++; t += deltaTime; rt += 1 / 60.0; }
 	}
 

@@ -32,18 +32,9 @@ namespace UnityEngine {
 		}
 		static float Div (float a, float b) { return b == 0 ? a : a / b; }
 
-		public Transform root { get { return par == null ? this : par.root; } }
 		public int childCount { get { return kids.Count; } }
 		public Transform GetChild (int i) { return kids[i]; }
 		public IEnumerator GetEnumerator () { return kids.ToArray().GetEnumerator(); }
-		public Transform Find (string name) {
-			Transform t = this;
-			foreach (string part in name.Split('/')) {
-				t = t.kids.Find(k => k.go._name == part);
-				if (t == null) return null;
-			}
-			return t;
-		}
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
 		public Quaternion localRotation { get { return lr; } set { lr = value; } }
@@ -74,10 +65,6 @@ namespace UnityEngine {
 		public void Rotate (Vector3 axis, float angle, Space relativeTo) {
 			if (relativeTo == Space.Self) lr = lr * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void Rotate (Vector3 eulers, Space relativeTo = Space.Self) {
-			if (relativeTo == Space.Self) lr = lr * Quaternion.Euler(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
 		}
 	}
 }
