@@ -150,11 +150,10 @@ public class BallScript : MonoBehaviour {
 	void Update () {
 		CogInnerScript.LevelState currentInnerCogState = CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>().getState();
 
-		// Nothing animates until the gameplay camera is enabled and both ball and level have left
-		// WaitingForSpawn.
+		// Nothing animates until the gameplay camera is enabled and the ball has left
+		// WaitingForSpawn; the level leaves it when the jumping-in ball lands.
 		if (!SceneLoader.scriptContainer.GetComponent<CogGameplayCameraScript>().enabled ||
-			ballState == BallState.WaitingForSpawn ||
-			currentInnerCogState == CogInnerScript.LevelState.WaitingForSpawn) {
+			ballState == BallState.WaitingForSpawn) {
 			return;
 		}
 

@@ -10,6 +10,15 @@ namespace Tests;
 public class GameRun {
 	public readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
 
+	/// <summary>
+	/// Saves a value before the game starts, as an earlier session would have (an int, float or string).
+	/// </summary>
+	public GameRun Saved (string key, object value) {
+		string kind = value is int ? "i" : value is float ? "f" : "s";
+		File.AppendAllText(prefsPath, kind + "\t" + key + "\t" + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) + "\n");
+		return this;
+	}
+
 	public string Play (params string[] commands) {
 		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll")) {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
