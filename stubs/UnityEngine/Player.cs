@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	internal static class Player {
-		static readonly string[] shown = { "text", "spriteName", "alpha", "texture", "isEnabled", "animationName" };
+		static readonly string[] shown = { "text", "spriteName", "alpha", "texture", "appliedTexture", "isEnabled", "animationName" };
 		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 		static int Main (string[] args) {
