@@ -295,7 +295,7 @@ public class TitleScreenCameraScript : MonoBehaviour
 	{
 		// GameObject.Find skips inactive objects, so buttons hidden for the Chinese layout come
 		// back null and are skipped.
-		string[] buttons = new string[] { "TitleScreenOptionsButton", "TitleScreenShopButton", "TitleScreenStartButton", "TitleScreenCalneliaButton", "TitleScreenFacebookButton", "TitleScreenYoutubeButton" };
+		string[] buttons = new string[] { "TitleScreenOptionsButton", "TitleScreenShopButton", "TitleScreenStartButton", "TitleScreenCalneliaButton", "TitleScreenFacebookButton", "TitleScreenYoutubeButton", "TitleScreenQuitButton" };
 		foreach(string b in buttons)
 		{
 			GameObject button = GameObject.Find(b);

@@ -9,6 +9,7 @@ namespace Tests;
 /// </summary>
 public class GameRun {
 	public readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+	public readonly Dictionary<string, string> environment = new Dictionary<string, string>();
 
 	/// <summary>
 	/// Saves a value before the game starts, as an earlier session would have (an int, float or string).
@@ -25,6 +26,7 @@ public class GameRun {
 			WorkingDirectory = AppContext.BaseDirectory
 		};
 		info.Environment["PLAYERPREFS_PATH"] = prefsPath;
+		foreach (var pair in environment) info.Environment[pair.Key] = pair.Value;
 		using var process = Process.Start(info);
 		var error = process.StandardError.ReadToEndAsync();
 		var output = process.StandardOutput.ReadToEndAsync();

@@ -311,7 +311,9 @@ namespace UnityEngine {
 			Component[] all = comps.ToArray();
 			foreach (Component c in all)
 				if (c.live && !c.started && c is MonoBehaviour) { c.started = true; Send(c, "Start"); }
-			foreach (Component c in all) if (c.live && c.started) Send(c, "Update");
+			// As Unity, a component enabled during Update gets its first Update next frame.
+			Component[] updating = all.Where(c => c.live && c.started).ToArray();
+			foreach (Component c in updating) if (c.live) Send(c, "Update");
 			foreach (Component c in all) if (c.live && c.started) Send(c, "LateUpdate");
 			foreach (Component c in all) {
 				if (c.live && c is Animation an) an.Tick(Time.deltaTime);
