@@ -19,7 +19,6 @@ public class UISprite : UIWidget {
 public class UIFont {
 	public string name;
 	public UIFont (string name) { this.name = name; }
-	public override string ToString () { return name; }
 }
 
 public class UIButton : MonoBehaviour {
@@ -110,10 +109,8 @@ public class TweenAlpha : UITweener {
 
 public class TweenColor : UITweener {
 	public Color from = Color.white, to = Color.white;
-	Color mColor = Color.white;
 	public Color color {
-		get { UIWidget w = GetComponent<UIWidget>(); return w != null ? w.color : mColor; }
-		set { UIWidget w = GetComponent<UIWidget>(); if (w != null) w.color = value; mColor = value; }
+		set { UIWidget w = GetComponent<UIWidget>(); if (w != null) w.color = value; }
 	}
 	protected override void Sample (float f) { color = Color.Lerp(from, to, f); }
 }

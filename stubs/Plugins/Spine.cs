@@ -20,10 +20,9 @@ namespace Spine {
 	/// The pose is the animation and time last applied; the setup pose has none.
 	/// </summary>
 	public class Skeleton {
-		public SkeletonData Data { get; private set; }
 		public Animation PoseAnimation;
 		public float PoseTime;
-		public Skeleton (SkeletonData data) { Data = data; }
+		public Skeleton (SkeletonData data) { }
 		public void SetToSetupPose () { PoseAnimation = null; PoseTime = 0f; }
 	}
 

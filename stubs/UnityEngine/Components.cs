@@ -8,7 +8,6 @@ namespace UnityEngine {
 	public class AnimationClip : Object {
 		public float length;
 		internal List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
-		public AnimationClip () {}
 		public AnimationClip (string spec) {
 			string[] p = spec.Split(':');
 			name = p[0];
@@ -26,10 +25,7 @@ namespace UnityEngine {
 		internal bool playing, fresh;
 		public float time, speed = 1;
 		public float length { get { return clip.length; } }
-		public float normalizedTime {
-			get { return clip.length > 0 ? time / clip.length : 0; }
-			set { time = value * clip.length; }
-		}
+		public float normalizedTime { set { time = value * clip.length; } }
 	}
 
 	public class Animation : Behaviour {
@@ -82,7 +78,6 @@ namespace UnityEngine {
 	// Scene data: "name[:lengthSeconds]" (1 s when not given).
 	public class AudioClip : Object {
 		public float length = 1;
-		public AudioClip () {}
 		public AudioClip (string spec) {
 			string[] p = spec.Split(':');
 			name = p[0];
@@ -122,15 +117,14 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+	public enum RigidbodyConstraints { FreezePositionZ = 8, FreezeAll = 126 }
 
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;
 		public bool isKinematic, useGravity = true, detectCollisions = true;
-		public float mass = 1, maxAngularVelocity = 7;
+		public float maxAngularVelocity = 7;
 		public RigidbodyConstraints constraints;
-		public void AddForce (Vector3 force) { velocity = velocity + force / mass * 0.02f; }
-		public void AddForceAtPosition (Vector3 force, Vector3 position) { AddForce(force); }
+		public void AddForceAtPosition (Vector3 force, Vector3 position) { velocity = velocity + force * 0.02f; }
 	}
 
 	public class Collider : Component {
@@ -139,18 +133,15 @@ namespace UnityEngine {
 
 	public class SphereCollider : Collider {
 		public float radius = 0.5f;
-		public Vector3 center;
 	}
 
 	public class Collision {
 		public Collider collider { get; internal set; }
 		public Vector3 relativeVelocity { get; internal set; }
-		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public static class Physics {
-		public static void IgnoreCollision (Collider a, Collider b, bool ignore = true) {}
+		public static void IgnoreCollision (Collider a, Collider b) {}
 	}
 
 	public class Shader : Object {
@@ -183,7 +174,6 @@ namespace UnityEngine {
 	// Scene data: "name[:width:height]".
 	public class Texture : Object {
 		public int width, height;
-		public Texture () {}
 		public Texture (string spec) {
 			string[] p = spec.Split(':');
 			name = p[0];
@@ -191,15 +181,8 @@ namespace UnityEngine {
 		}
 	}
 
-	// Scene data: "name[:sizeX,sizeY,sizeZ]" (bounds size one when not given).
 	public class Mesh : Object {
-		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		public Mesh () {}
-		public Mesh (string spec) {
-			string[] p = spec.Split(':');
-			name = p[0];
-			if (p.Length > 1) bounds.size = (Vector3)SceneFile.Parse(typeof(Vector3), p[1], null);
-		}
+		public Bounds bounds = new Bounds { size = Vector3.one };
 	}
 
 	public class MeshFilter : Component {
@@ -211,10 +194,9 @@ namespace UnityEngine {
 		Material[] mats = new Material[0];
 		bool instanced;
 
-		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { mats = new Material[] { value }; } }
 		// As in Unity, reading material(s) gives this renderer its own copies.
-		public Material material { get { Instance(); return sharedMaterial; } set { mats = new Material[] { value }; instanced = true; } }
-		public Material[] materials { get { Instance(); return mats; } set { mats = value; instanced = true; } }
+		public Material material { get { Instance(); return mats.Length > 0 ? mats[0] : null; } set { mats = new Material[] { value }; instanced = true; } }
+		public Material[] materials { get { Instance(); return mats; } }
 		void Instance () {
 			if (instanced) return;
 			instanced = true;
@@ -240,18 +222,13 @@ namespace UnityEngine {
 
 	// A system that does not loop stops by itself after its duration.
 	public class ParticleSystem : Component {
-		public bool loop = true, enableEmission = true;
+		public bool loop = true;
 		public float duration = 5;
 		bool playing;
 		float t;
-		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
-		public void Play (bool withChildren = true) { ForAll(withChildren, p => { p.playing = true; p.t = 0; }); }
-		public void Stop (bool withChildren = true) { ForAll(withChildren, p => p.playing = false); }
-		void ForAll (bool withChildren, Action<ParticleSystem> a) {
-			if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) a(p);
-			else a(this);
-		}
+		public void Play () { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) { p.playing = true; p.t = 0; } }
+		public void Stop () { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
 		internal override void OnCloned () { playing = false; }
 		internal void Tick (float dt) {
 			if (!playing) return;

@@ -58,8 +58,7 @@ namespace UnityEngine {
 			int n = m.GetParameters().Length;
 			if (n > args.Length) return false;
 			try {
-				object r = m.Invoke(c, n == 0 ? null : args);
-				if (r is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
+				m.Invoke(c, n == 0 ? null : args);
 			} catch (TargetInvocationException ex) {
 				Report(ex);
 			} catch (ArgumentException ex) {
@@ -82,7 +81,7 @@ namespace UnityEngine {
 
 		internal static Component Add (GameObject g, Type type) {
 			foreach (RequireComponentAttribute r in type.GetCustomAttributes(typeof(RequireComponentAttribute), true))
-				if (g.GetComponent(r.m_Type0) == null) Add(g, r.m_Type0).autoAdded = true;
+				if (g.GetComponent(r.m_Type0) == null) Add(g, r.m_Type0);
 			Component c = Attach(g, (Component)Activator.CreateInstance(type, true));
 			if (g.activeCached) Activate(c);
 			return c;
@@ -129,7 +128,6 @@ namespace UnityEngine {
 		internal static bool Matches (GameObject g, string[] path) {
 			Transform t = g._transform;
 			for (int i = path.Length - 1; i >= 0; i--) {
-				if (i == 0 && path[0] == "" && path.Length > 1) return t == null;
 				if (t == null || t.go._name != path[i]) return false;
 				t = t.par;
 			}
@@ -140,7 +138,6 @@ namespace UnityEngine {
 			List<Object> found = new List<Object>();
 			foreach (GameObject g in objects.ToArray()) {
 				if (!g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) found.Add(g);
 				foreach (Component c in g.components) if (type.IsInstanceOfType(c)) found.Add(c);
 			}
 			Array a = Array.CreateInstance(type, found.Count);
@@ -210,11 +207,8 @@ namespace UnityEngine {
 
 		// Instantiate: a deep copy of the hierarchy; fields copied, references inside the copy remapped.
 		internal static Object Clone (Object original) {
-			if (original is GameObject g) return CloneObject(g);
 			if (original is Component c) return CloneObject(c.go).components[c.go.components.IndexOf(c)];
-			Object copy = original.ShallowCopy();
-			copy.name = original.name + "(Clone)";
-			return copy;
+			return CloneObject((GameObject)original);
 		}
 
 		static GameObject CloneObject (GameObject g) {
@@ -267,11 +261,6 @@ namespace UnityEngine {
 					for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map), i);
 				return n;
 			}
-			if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>)) {
-				IList n = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object x in l) n.Add(Remap(x, map));
-				return n;
-			}
 			return v;
 		}
 
@@ -282,17 +271,21 @@ namespace UnityEngine {
 				List<GameObject> all = new List<GameObject>();
 				Collect(g, true, all.Add);
 				foreach (GameObject x in all)
-					foreach (Component c in x.components.ToArray()) if (c.live) { c.live = false; Send(c, "OnDisable"); }
+					foreach (Component c in x.components.ToArray()) Disable(c);
 				foreach (GameObject x in all)
 					foreach (Component c in x.components.ToArray()) Kill(c);
 				foreach (GameObject x in all) { x.destroyed = true; x.activeCached = false; objects.Remove(x); }
 				g._transform.SetParentRaw(null);
 			} else if (o is Component c) {
 				if (c is Transform) return;
-				if (c.live) { c.live = false; Send(c, "OnDisable"); }
+				Disable(c);
 				Kill(c);
 				c.go.components.Remove(c);
 			} else o.destroyed = true;
+		}
+
+		static void Disable (Component c) {
+			if (c.live) { c.live = false; Send(c, "OnDisable"); }
 		}
 
 		static void Kill (Component c) {
@@ -304,7 +297,7 @@ namespace UnityEngine {
 			if (c is MonoBehaviour mb) StopCoroutines(mb);
 		}
 
-		// One frame: input, Start, Update, LateUpdate, animations, coroutines, end of frame.
+		// One frame: input, Start, Update, animations, coroutines, end of frame.
 		internal static void Frame () {
 			Time.Advance();
 			Input.NewFrame();
@@ -314,7 +307,6 @@ namespace UnityEngine {
 			// As Unity, a component enabled during Update gets its first Update next frame.
 			Component[] updating = all.Where(c => c.live && c.started).ToArray();
 			foreach (Component c in updating) if (c.live) Send(c, "Update");
-			foreach (Component c in all) if (c.live && c.started) Send(c, "LateUpdate");
 			foreach (Component c in all) {
 				if (c.live && c is Animation an) an.Tick(Time.deltaTime);
 				else if (c is AudioSource au) au.Tick(1 / 60f);
@@ -331,10 +323,8 @@ namespace UnityEngine {
 		}
 
 		internal static void Shutdown () {
-			foreach (Component c in comps.ToArray()) if (c.live) Send(c, "OnApplicationQuit");
-			foreach (Component c in comps.ToArray()) if (c.live) { c.live = false; Send(c, "OnDisable"); }
+			foreach (Component c in comps.ToArray()) Disable(c);
 			foreach (GameObject g in objects.ToArray()) if (g._transform.par == null) DestroyNow(g);
-			PlayerPrefs.Save();
 		}
 	}
 }

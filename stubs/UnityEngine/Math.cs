@@ -1,6 +1,5 @@
 // Stand-in for Unity's engine: the math types (Vector2, Vector3, Quaternion, Color, Bounds, Mathf, Random).
 using System;
-using System.Globalization;
 
 namespace UnityEngine {
 	public enum Space { World, Self }
@@ -17,7 +16,6 @@ namespace UnityEngine {
 		public static implicit operator Vector3 (Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public override bool Equals (object o) { return o is Vector2 v && x == v.x && y == v.y; }
 		public override int GetHashCode () { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-		public override string ToString () { return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ")"; }
 	}
 
 	public struct Vector3 {
@@ -33,20 +31,17 @@ namespace UnityEngine {
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public void Normalize () { this = normalized; }
 		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
-		public static float Dot (Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross (Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale (Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator - (Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator * (Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator / (Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator == (Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
 		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
 		public override bool Equals (object o) { return o is Vector3 v && x == v.x && y == v.y && z == v.z; }
 		public override int GetHashCode () { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-		public override string ToString () { return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ", " + Mathf.F1(z) + ")"; }
 	}
 
 	public struct Quaternion {
@@ -84,7 +79,6 @@ namespace UnityEngine {
 				if (Math.Abs(m12) < 0.99999) { ay = Math.Atan2(m02, m22); az = Math.Atan2(m10, m11); } else { ay = Math.Atan2(-m20, m00); az = 0; }
 				return new Vector3(Deg(ax), Deg(ay), Deg(az));
 			}
-			set { this = Euler(value); }
 		}
 		static float Deg (double r) { double d = r * 180 / Math.PI % 360; if (d < 0) d += 360; if (d > 359.9999) d = 0; return (float)d; }
 		public static Quaternion LookRotation (Vector3 forward, Vector3 up) {
@@ -98,15 +92,6 @@ namespace UnityEngine {
 			float s2 = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2;
 			return new Quaternion((f.x + r.z) / s2, (f.y + u.z) / s2, s2 / 4, (r.y - u.x) / s2);
 		}
-		public static Quaternion Slerp (Quaternion a, Quaternion b, float t) {
-			t = Mathf.Clamp01(t);
-			double d = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-			if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-			double th = Math.Acos(Math.Min(1, d)), sn = Math.Sin(th), ka = 1 - t, kb = t;
-			if (sn > 1e-5) { ka = Math.Sin((1 - t) * th) / sn; kb = Math.Sin(t * th) / sn; }
-			return new Quaternion((float)(ka * a.x + kb * b.x), (float)(ka * a.y + kb * b.y), (float)(ka * a.z + kb * b.z), (float)(ka * a.w + kb * b.w));
-		}
-		public override string ToString () { return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ", " + Mathf.F1(z) + ", " + Mathf.F1(w) + ")"; }
 	}
 
 	public struct Color {
@@ -121,16 +106,10 @@ namespace UnityEngine {
 		public static Color operator + (Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
 		public static Color operator - (Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
 		public static Color operator * (Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-		public static bool operator == (Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
-		public static bool operator != (Color a, Color b) { return !(a == b); }
-		public override bool Equals (object o) { return o is Color c && this == c; }
-		public override int GetHashCode () { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
-		public override string ToString () { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Bounds {
-		public Vector3 center, size;
-		public Bounds (Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+		public Vector3 size;
 	}
 
 	public static class Mathf {
@@ -139,7 +118,6 @@ namespace UnityEngine {
 		public static float Clamp01 (float v) { return Clamp(v, 0, 1); }
 		public static float Lerp (float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Sin (float f) { return (float)Math.Sin(f); }
-		internal static string F1 (float f) { return f.ToString("F1", CultureInfo.InvariantCulture); }
 	}
 
 	public static class Random {

@@ -23,7 +23,6 @@ namespace UnityEngine {
 		public override bool Equals (object o) { return ReferenceEquals(this, o) || o == null && IsNull(this); }
 		public override int GetHashCode () { return base.GetHashCode(); }
 		public override string ToString () { return name + " (" + GetType().FullName + ")"; }
-		internal Object ShallowCopy () { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate (Object original) { return Engine.Clone(original); }
 		public static void Destroy (Object o) { if (!IsNull(o)) Engine.toDestroy.Add(o); }
@@ -39,8 +38,7 @@ namespace UnityEngine {
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 
-		public GameObject () : this("New Game Object") {}
-		public GameObject (string name) : this(name, true) {}
+		public GameObject () : this("New Game Object", true) {}
 		internal GameObject (string name, bool live) {
 			_name = name;
 			activeCached = live;
@@ -110,11 +108,11 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		internal GameObject go;
-		internal bool awoken, started, live, autoAdded;
+		internal bool awoken, started, live;
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go._transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public string tag { get { return go.tag; } }
 		public T GetComponent<T> () { return go.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 
@@ -143,9 +141,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine (IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	}
 
-	public class YieldInstruction {}
-
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
@@ -154,12 +150,12 @@ namespace UnityEngine {
 		internal bool done;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float seconds;
 		public WaitForSeconds (float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction {}
+	public sealed class WaitForEndOfFrame {}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponentAttribute : Attribute {

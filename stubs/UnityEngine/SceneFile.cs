@@ -58,8 +58,7 @@ namespace UnityEngine {
 				if (tk[0].StartsWith("+")) {
 					Type t = FindType(tk[0].Substring(1));
 					if (t == null || cur == null) { Debug.LogError(where + "no object or no component type " + tk[0]); continue; }
-					Component c = cur.components.FirstOrDefault(x => x.autoAdded && x.GetType() == t) ?? Engine.Add(cur, t);
-					c.autoAdded = false;
+					Component c = Engine.Add(cur, t);
 					foreach (string kv in tk.Skip(1)) {
 						int eq = kv.IndexOf('=');
 						string key = kv.Substring(0, Math.Max(eq, 0)), val = kv.Substring(eq + 1);
@@ -116,16 +115,14 @@ namespace UnityEngine {
 			if (t == typeof(string)) return s;
 			if (t == typeof(bool)) return bool.Parse(s);
 			if (t == typeof(int)) return int.Parse(s, inv);
-			if (t == typeof(long)) return long.Parse(s, inv);
 			if (t == typeof(float)) return float.Parse(s, inv);
 			if (t == typeof(double)) return double.Parse(s, inv);
 			if (t.IsEnum) return Enum.Parse(t, s);
-			if (t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Color) || t == typeof(Quaternion)) {
+			if (t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Color)) {
 				float[] n = Numbers(s);
 				Func<int, float> at = i => i < n.Length ? n[i] : 0;
 				if (t == typeof(Vector2)) return new Vector2(at(0), at(1));
 				if (t == typeof(Color)) return new Color(at(0), at(1), at(2), n.Length > 3 ? n[3] : 1);
-				if (t == typeof(Quaternion)) return Quaternion.Euler(at(0), at(1), at(2));
 				return new Vector3(at(0), at(1), at(2));
 			}
 			if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {

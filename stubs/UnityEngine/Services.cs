@@ -7,9 +7,9 @@ using System.Linq;
 using System.Text;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WiiPlayer, WindowsEditor, IPhonePlayer, XBOX360, PS3, Android, NaCl, LinuxPlayer, FlashPlayer }
+	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WiiPlayer, IPhonePlayer, XBOX360, PS3, Android, NaCl, LinuxPlayer, FlashPlayer }
 
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown }
+	public enum SystemLanguage { Chinese, English, Unknown }
 
 	public static class Application {
 		public static int targetFrameRate { get; set; } = -1;
@@ -19,8 +19,6 @@ namespace UnityEngine {
 		public static SystemLanguage systemLanguage {
 			get {
 				CultureInfo c = CultureInfo.CurrentUICulture;
-				if (c.TwoLetterISOLanguageName == "iv") return SystemLanguage.English;
-				if (c.TwoLetterISOLanguageName == "hu") return SystemLanguage.Hugarian;
 				SystemLanguage l;
 				return Enum.TryParse(c.EnglishName.Split(' ', '(')[0], out l) ? l : SystemLanguage.Unknown;
 			}
@@ -43,7 +41,7 @@ namespace UnityEngine {
 		internal static void Advance () { frames++; t += deltaTime; rt += 1 / 60.0; }
 	}
 
-	public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9 }
+	public enum KeyCode { Return, Escape, JoystickButton7 }
 
 	public struct Touch {
 		public Vector2 position { get; internal set; }
@@ -59,11 +57,10 @@ namespace UnityEngine {
 		internal static void Press (KeyCode k) { pending.Add(k); }
 		internal static void NewFrame () { up = down; down = pending; pending = new HashSet<KeyCode>(); }
 		public static bool GetKey (KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyDown (KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyUp (KeyCode k) { return up.Contains(k); }
 		public static float GetAxis (string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
 		public static bool GetMouseButton (int button) { return button == 0 && touch.HasValue; }
-		public static Vector3 mousePosition { get { return touch.HasValue ? (Vector3)touch.Value : lastMouse; } }
+		public static Vector3 mousePosition { get { return lastMouse; } }
 		public static int touchCount { get { return touch.HasValue ? 1 : 0; } }
 		public static Touch[] touches { get { return touch.HasValue ? new Touch[] { new Touch { position = touch.Value } } : new Touch[0]; } }
 		public static Vector3 acceleration { get { return tilt; } }
@@ -87,11 +84,9 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log (object message) { Engine.Print("[log] " + message); }
-		public static void Log (object message, Object context) { Log(message); }
 		public static void LogWarning (object message) { Engine.Print("[warning] " + message); }
 		public static void LogWarning (object message, Object context) { LogWarning(message); }
 		public static void LogError (object message) { Engine.Print("[error] " + message); }
-		public static void LogError (object message, Object context) { LogError(message); }
 	}
 
 	// Kept in the file named by PLAYERPREFS_PATH (default PlayerPrefs.txt), written on every change.
@@ -146,14 +141,12 @@ namespace UnityEngine {
 	}
 
 	public interface ILocalUser {
-		bool authenticated { get; }
 		void Authenticate (Action<bool> callback);
 	}
 
 	// No sign-in service here: the local user is never signed in and every report fails.
 	public static class Social {
 		class LocalUser : ILocalUser {
-			public bool authenticated { get { return false; } }
 			public void Authenticate (Action<bool> callback) {
 				Engine.Print("[social] Authenticate");
 				if (callback != null) callback(false);

@@ -33,11 +33,9 @@ namespace UnityEngine {
 		static float Div (float a, float b) { return b == 0 ? a : a / b; }
 
 		public int childCount { get { return kids.Count; } }
-		public Transform GetChild (int i) { return kids[i]; }
 		public IEnumerator GetEnumerator () { return kids.ToArray().GetEnumerator(); }
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
 		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
