@@ -20,6 +20,12 @@ public class GameRun {
 		return this;
 	}
 
+	/// <summary>The command that asks whether a screen's camera script is enabled.</summary>
+	public static string AskScreen (string name) { return "get ScriptContainer " + name + "CameraScript.enabled"; }
+
+	/// <summary>The answer to AskScreen when the screen is shown, or not.</summary>
+	public static string Screen (string name, bool isShown = true) { return "ScriptContainer " + name + "CameraScript.enabled=" + (isShown ? "true" : "false"); }
+
 	public string Play (params string[] commands) {
 		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll")) {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,

@@ -1,4 +1,5 @@
 using Xunit;
+using static Tests.GameRun;
 
 namespace Tests;
 
@@ -24,10 +25,6 @@ public class MenuTests {
 
 	static int Count (string printed, string part) { return printed.Split(part).Length - 1; }
 
-	static string Screen (string name) { return "ScriptContainer " + name + "CameraScript.enabled=true"; }
-
-	static string IsScreen (string name) { return "get ScriptContainer " + name + "CameraScript.enabled"; }
-
 	/// <summary>
 	/// A returning player: the lock select intro, comic and tutorial were seen in an earlier session.
 	/// </summary>
@@ -45,9 +42,9 @@ public class MenuTests {
 	[Fact]
 	public void TitleScreenOpensItsScreensAndLinks () {
 		string printed = new GameRun().Play("wait 12", "show TitleScreenShopButton", "click TitleScreenFacebookButton",
-			"click TitleScreenQuitButton", "show AreYouSureLabel", "click AreYouSureScreenNoButton", IsScreen("TitleScreen"),
-			"click TitleScreenOptionsButton", IsScreen("OptionsScreen"), "click OptionsScreenBackButton",
-			"click TitleScreenStartButton", IsScreen("LockSelect"));
+			"click TitleScreenQuitButton", "show AreYouSureLabel", "click AreYouSureScreenNoButton", AskScreen("TitleScreen"),
+			"click TitleScreenOptionsButton", AskScreen("OptionsScreen"), "click OptionsScreenBackButton",
+			"click TitleScreenStartButton", AskScreen("LockSelect"));
 		Assert.Contains("TitleScreenShopButton active=true pos=(2000, 0, 0)\n  UIButton enabled=false", printed);
 		InOrder(printed, Native + "openURLInBrowser(http://tiny.cc/safecrackerfacebook)", "text=Are you sure you want to quit?",
 			Screen("TitleScreen"), Screen("OptionsScreen"), Screen("LockSelect"));
@@ -58,10 +55,10 @@ public class MenuTests {
 		string printed = new GameRun().Play("wait 12", "click TitleScreenOptionsButton", "show OptionsScreenMusicButtonLabel",
 			"click OptionsScreenMusicButton", "click OptionsScreenSFXButton", "show OptionsScreenMusicButtonLabel",
 			"show OptionsScreenSFXButtonLabel", "prefs", "click OptionsScreenAchievementsButton", "click OptionsScreenLeaderboardsButton",
-			"click OptionsScreenResetSaveGameButton", IsScreen("AreYouSure"), "click AreYouSureScreenNoButton",
-			"click OptionsScreenCreditsButton", IsScreen("Credits"), "click CreditsScreenBackButton",
-			"click OptionsScreenBackButton", IsScreen("TitleScreen"), "click TitleScreenOptionsButton", "key Escape", "wait 0.1",
-			IsScreen("TitleScreen"));
+			"click OptionsScreenResetSaveGameButton", AskScreen("AreYouSure"), "click AreYouSureScreenNoButton",
+			"click OptionsScreenCreditsButton", AskScreen("Credits"), "click CreditsScreenBackButton",
+			"click OptionsScreenBackButton", AskScreen("TitleScreen"), "click TitleScreenOptionsButton", "key Escape", "wait 0.1",
+			AskScreen("TitleScreen"));
 		InOrder(printed, "text=%TICK Music", "text=%CROSS Music", "text=%CROSS Sound Effects", "MusicMuted=1", "SFXMuted=1",
 			Screen("AreYouSure"), Screen("Credits"), Screen("TitleScreen"), Screen("TitleScreen"));
 		Assert.Equal(2, Count(printed, Native + "showOkPopup(Error, Play Games is not available, or you are not logged in., Ok)"));
@@ -70,8 +67,8 @@ public class MenuTests {
 	[Fact]
 	public void CreditsOpenALinkAndGoBack () {
 		string printed = new GameRun().Play("wait 12", "click TitleScreenOptionsButton", "click OptionsScreenCreditsButton",
-			"show CreditsThanksForPlaying", "click CreditsScreenArtDuoButton", "click CreditsScreenBackButton", IsScreen("OptionsScreen"),
-			"click OptionsScreenCreditsButton", "key Escape", "wait 0.1", IsScreen("OptionsScreen"));
+			"show CreditsThanksForPlaying", "click CreditsScreenArtDuoButton", "click CreditsScreenBackButton", AskScreen("OptionsScreen"),
+			"click OptionsScreenCreditsButton", "key Escape", "wait 0.1", AskScreen("OptionsScreen"));
 		InOrder(printed, "text=Thanks for playing!", Native + "openURLInBrowser(http://elvonoanimation.co.uk)",
 			Screen("OptionsScreen"), Screen("OptionsScreen"));
 	}
@@ -79,9 +76,9 @@ public class MenuTests {
 	[Fact]
 	public void AreYouSureAnswersYesAndNoAndEscapeAnswersNo () {
 		string printed = new GameRun().Play("wait 12", "click TitleScreenQuitButton", "show AreYouSureScreenYesLabel",
-			"show AreYouSureScreenNoLabel", "key Escape", "wait 0.1", IsScreen("TitleScreen"),
+			"show AreYouSureScreenNoLabel", "key Escape", "wait 0.1", AskScreen("TitleScreen"),
 			"click TitleScreenOptionsButton", "click OptionsScreenResetSaveGameButton", "show AreYouSureLabel", "key Escape", "wait 0.1",
-			IsScreen("OptionsScreen"), "click OptionsScreenResetSaveGameButton", "click AreYouSureScreenYesButton", IsScreen("TitleScreen"));
+			AskScreen("OptionsScreen"), "click OptionsScreenResetSaveGameButton", "click AreYouSureScreenYesButton", AskScreen("TitleScreen"));
 		InOrder(printed, "text=%TICK Yes", "text=%CROSS No", Screen("TitleScreen"), "Are you sure you want to reset your save game?",
 			Screen("OptionsScreen"), Screen("TitleScreen"));
 	}
@@ -98,8 +95,8 @@ public class MenuTests {
 	[Fact]
 	public void PurchaseShowsTheLoadingScreenUntilCancelled () {
 		string printed = WithTimeAttackOffered().Play(Steps("wait 12", ToFirstLevel, "click CogGameplayTimeAttackButton",
-			"show LoadingScreenInfoLabel", "show LoadingScreenCancelButtonLabel", "click LoadingScreenCancelButton", IsScreen("CogGameplay"),
-			"click CogGameplayTimeAttackButton", "key Escape", "wait 0.1", IsScreen("CogGameplay")));
+			"show LoadingScreenInfoLabel", "show LoadingScreenCancelButtonLabel", "click LoadingScreenCancelButton", AskScreen("CogGameplay"),
+			"click CogGameplayTimeAttackButton", "key Escape", "wait 0.1", AskScreen("CogGameplay")));
 		InOrder(printed, "text=Purchasing Time Attack Mode\\nPlease wait...", "text=%CROSS Cancel", Screen("CogGameplay"), Screen("CogGameplay"));
 	}
 
@@ -177,7 +174,7 @@ public class MenuTests {
 
 	[Fact]
 	public void AnUnpaidTimeAttackGrantsNothingAndTheLevelStillStarts () {
-		string printed = WithTimeAttackOffered().Play(Steps("wait 12", ToFirstLevel, "click CogGameplayTimeAttackButton", "wait 3", IsScreen("LoadingScreen"),
+		string printed = WithTimeAttackOffered().Play(Steps("wait 12", ToFirstLevel, "click CogGameplayTimeAttackButton", "wait 3", AskScreen("LoadingScreen"),
 			"click LoadingScreenCancelButton", "show CogGameplayTimeAttackButtonLabel", "click CogGameplayStartButton", "wait 4",
 			"get LevelCog_0:0 CogInnerScript.levelState", "prefs"));
 		InOrder(printed, Screen("LoadingScreen"), "text=%cart Time Attack", "[audio] play InGame on MusicController", "levelState=Active");
@@ -200,7 +197,7 @@ public class MenuTests {
 	[Fact]
 	public void QuitAsksAgainAfterNo () {
 		string printed = new GameRun().Play("wait 12", "click TitleScreenQuitButton", "click AreYouSureScreenNoButton",
-			"click TitleScreenQuitButton", IsScreen("AreYouSure"));
+			"click TitleScreenQuitButton", AskScreen("AreYouSure"));
 		Assert.Contains(Screen("AreYouSure"), printed);
 	}
 }

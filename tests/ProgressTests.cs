@@ -1,4 +1,5 @@
 using Xunit;
+using static Tests.GameRun;
 
 namespace Tests;
 
@@ -24,17 +25,13 @@ public class ProgressTests {
 		return run;
 	}
 
-	static string Screen (string name, bool isShown) { return "ScriptContainer " + name + "CameraScript.enabled=" + (isShown ? "true" : "false"); }
-
-	static string GetScreen (string name) { return "get ScriptContainer " + name + "CameraScript.enabled"; }
-
 	[Fact]
 	public void LockSelectCountsStarsAndOpensLocksByStars () {
 		string printed = Stars(14).Play(ToLockSelect[0], ToLockSelect[1], "wait 5", "click LockButton1", "wait 9", "prefs",
 			"get LockSelectStarCountLabel UILabel.text", "get LockInfoLabel1 UILabel.text", "get LockInfoLabel2 UILabel.text",
 			"click LockButton2", "get ButtonLockIcon2 TweenScale.enabled", "click LockButtonOpenSafe", "get ButtonLockIconOpenSafe TweenScale.enabled",
-			GetScreen("LockSelect"), "click LockButton1", "wait 4", "get CogSelectLockNumLabel UILabel.text",
-			"click CogSelectBackButton", "wait 4", "click LockSelectBackButton", "wait 1", GetScreen("TitleScreen"));
+			AskScreen("LockSelect"), "click LockButton1", "wait 4", "get CogSelectLockNumLabel UILabel.text",
+			"click CogSelectBackButton", "wait 4", "click LockSelectBackButton", "wait 1", AskScreen("TitleScreen"));
 		// The first visit's intro pans the blueprint with the locks held, then is saved as shown.
 		Assert.Contains("[player] LockButton1 is disabled", printed);
 		Assert.Contains("LockSelectIntroShown=1", printed);
@@ -54,8 +51,8 @@ public class ProgressTests {
 	[Fact]
 	public void ComicStripPlaysItsPanelsOnceAndNextZoomsIntoCogSelect () {
 		string printed = new GameRun().Play(Then(ToLockSelect, "click LockButton0", "wait 7", "get ComicStrip2Move UISprite.alpha",
-			"click ComicStripNextButton", "wait 4", GetScreen("CogSelect"), "click CogSelectBackButton", "wait 4",
-			"click LockButton0", "wait 4", GetScreen("ComicStrip"), GetScreen("CogSelect")));
+			"click ComicStripNextButton", "wait 4", AskScreen("CogSelect"), "click CogSelectBackButton", "wait 4",
+			"click LockButton0", "wait 4", AskScreen("ComicStrip"), AskScreen("CogSelect")));
 		Assert.Contains("[audio] play ThiefHmm on Main Camera\n[audio] play NanoHello on Main Camera\n[audio] play NanoIntoVault on Main Camera", printed);
 		Assert.Contains("ComicStrip2Move UISprite.alpha=1", printed);
 		Assert.Contains("[audio] play Swell", printed);
@@ -68,9 +65,9 @@ public class ProgressTests {
 	public void CogSelectShowsStarsAndStartsOpenCogs () {
 		string printed = Stars(4).Play(Then(ToCogSelect, "get CogSelectStarCountLabel UILabel.text",
 			"get LevelCog_0:1/NoRotation/CogStarIcon0 UISprite.spriteName", "get LevelCog_0:1/NoRotation/CogStarIcon1 UISprite.spriteName",
-			"get LevelCog_0:3/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:3", GetScreen("CogSelect"),
-			"click LevelCog_0:1", "wait 4", GetScreen("CogGameplay"), "get CogGameplayLevelNumLabel UILabel.text",
-			"click CogGameplayBackButton", "wait 4", "click LevelCog_0:0", "wait 1", GetScreen("Tutorial")));
+			"get LevelCog_0:3/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:3", AskScreen("CogSelect"),
+			"click LevelCog_0:1", "wait 4", AskScreen("CogGameplay"), "get CogGameplayLevelNumLabel UILabel.text",
+			"click CogGameplayBackButton", "wait 4", "click LevelCog_0:0", "wait 1", AskScreen("Tutorial")));
 		Assert.Contains("CogSelectStarCountLabel UILabel.text=*4/24", printed);
 		Assert.Contains("CogStarIcon0 UISprite.spriteName=mediumStar\n", printed);
 		Assert.Contains("CogStarIcon1 UISprite.spriteName=mediumStarEmpty", printed);
@@ -86,7 +83,7 @@ public class ProgressTests {
 	public void TutorialScreenAnimatesThenNextStartsPlay () {
 		string printed = new GameRun().Play(Then(ToCogSelect, "click LevelCog_0:0", "wait 1.5", "get TutorialFingerLeft UISprite.spriteName",
 			"get TutorialNextButton Transform.localPosition", "wait 3.5", "get TutorialFingerRight UISprite.spriteName", "wait 2",
-			"get TutorialNextButton Transform.localPosition", "click TutorialNextButton", "wait 1", GetScreen("CogGameplay")));
+			"get TutorialNextButton Transform.localPosition", "click TutorialNextButton", "wait 1", AskScreen("CogGameplay")));
 		Assert.Contains("TutorialFingerLeft UISprite.spriteName=TutorialFingersDown", printed);
 		Assert.Contains("TutorialFingerRight UISprite.spriteName=TutorialFingersDown", printed);
 		// Ok stays hidden until the demonstration has run once.
@@ -99,7 +96,7 @@ public class ProgressTests {
 	public void TimeAttackWithoutTheModeOpensThePurchaseFlow () {
 		string printed = Stars(24).Saved("TutorialShown", 1).Play(Then(ToCogSelect, "click LevelCog_0:0", "wait 4",
 			"get CogGameplayTimeAttackButtonLabel UILabel.text", "click CogGameplayTimeAttackButton", "wait 3",
-			GetScreen("LoadingScreen"), "get LoadingScreenInfoLabel UILabel.text", "prefs"));
+			AskScreen("LoadingScreen"), "get LoadingScreenInfoLabel UILabel.text", "prefs"));
 		Assert.Contains("CogGameplayTimeAttackButtonLabel UILabel.text=%cart Time Attack", printed);
 		Assert.Contains(Screen("LoadingScreen", true), printed);
 		Assert.Contains("LoadingScreenInfoLabel UILabel.text=Purchasing Time Attack Mode", printed);
@@ -125,7 +122,7 @@ public class ProgressTests {
 		string printed = new GameRun().Saved("AllLocksUnlocked", 1).Saved("Stars0_0", 3).Saved("BestTime0_0", 5f).Play(Then(ToLockSelect,
 			"click LockButtonOpenSafe", "wait 3", "get InsideSafeStarCountLabel UILabel.text", "get InsideSafeTimeTrophyLabel UILabel.text",
 			"get InsideSafeTotalCompletionPercentageLabel UILabel.text", "click InsideSafeMultiballButton", "get InsideSafeMultiballButtonLabel UILabel.text",
-			"click InsideSafeBackButton", "wait 3", GetScreen("LockSelect"), "prefs"));
+			"click InsideSafeBackButton", "wait 3", AskScreen("LockSelect"), "prefs"));
 		Assert.Contains("InsideSafeStarCountLabel UILabel.text=*3/384", printed);
 		Assert.Contains("InsideSafeTimeTrophyLabel UILabel.text=%time1/128", printed);
 		Assert.Contains("InsideSafeTotalCompletionPercentageLabel UILabel.text=0.78%", printed);
@@ -143,7 +140,7 @@ public class ProgressTests {
 		if (bought) {
 			run.Saved("AllLocksUnlocked", 1);
 		}
-		string printed = run.Play(Then(ToLockSelect, "get LockInfoLabelSafe UILabel.enabled", "click LockButtonOpenSafe", "wait 3", GetScreen("InsideSafe")));
+		string printed = run.Play(Then(ToLockSelect, "get LockInfoLabelSafe UILabel.enabled", "click LockButtonOpenSafe", "wait 3", AskScreen("InsideSafe")));
 		Assert.Contains(Screen("InsideSafe", opens), printed);
 		Assert.Contains("LockInfoLabelSafe UILabel.enabled=" + (opens ? "false" : "true"), printed);
 	}
@@ -193,7 +190,7 @@ public class ProgressTests {
 		}
 		string printed = run.Play(Then(ToLockSelect, "get LockInfoLabel1 UILabel.text", "get ButtonLockIcon1 UISprite.enabled",
 			"click LockButton0", "wait 6", "click ComicStripNextButton", "wait 4", "get LevelCog_0:6/NoRotation/LockIcon UISprite.enabled",
-			"get LevelCog_0:6/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:6", "wait 1", GetScreen("CogGameplay")));
+			"get LevelCog_0:6/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:6", "wait 1", AskScreen("CogGameplay")));
 		Assert.Contains("LockInfoLabel1 UILabel.text=" + (opens ? "*0/24" : "1 more * to unlock"), printed);
 		Assert.Contains("ButtonLockIcon1 UISprite.enabled=" + (opens ? "false" : "true"), printed);
 		Assert.Contains("LevelCog_0:6/NoRotation/LockIcon UISprite.enabled=" + (opens ? "false" : "true"), printed);
