@@ -205,11 +205,13 @@ public class GameplayTests {
 		string printed = Run("TutorialShown", 1).Play(At(0, true, Finish11, "wait 2", "get LevelCompleteLevelNumLabel UILabel.text",
 			"get LevelCompleteStar0 UISprite.spriteName", "get LevelCompleteStar2 UISprite.spriteName", "get LevelCompleteNextCogLabel UILabel.text",
 			"click RetryButton", "wait 2", "get ScriptContainer CogGameplayCameraScript.enabled", "get LevelCog_0:0 CogInnerScript.levelState", "show Ball0",
-			"click CogGameplayStartButton", "wait 3", Finish11, "click LevelCompleteNextCogButton", "wait 4", "get CogGameplayLevelNumLabel UILabel.text", Tex("Switch3A")));
+			"get Level1-1 Transform.parent", "click CogGameplayStartButton", "wait 3", Finish11, "click LevelCompleteNextCogButton", "wait 4",
+			"get CogGameplayLevelNumLabel UILabel.text", "get Level1-2 Transform.parent", Tex("Switch3A")));
 		InOrder(printed, "LevelCompleteLevelNumLabel UILabel.text=Level 1-1 complete!", "LevelCompleteStar0 UISprite.spriteName=bigStar",
 			"LevelCompleteStar2 UISprite.spriteName=bigStar", "LevelCompleteNextCogLabel UILabel.text=Next Cog >", "ScriptContainer CogGameplayCameraScript.enabled=true",
-			"LevelCog_0:0 CogInnerScript.levelState=WaitingForSpawn", "[player] no object Ball0", "[audio] play BallEnterLock on CogDoor2",
-			"CogGameplayLevelNumLabel UILabel.text=Level 1-2", Shown("Switch3A", "switch_disabled_3.png"));
+			"LevelCog_0:0 CogInnerScript.levelState=WaitingForSpawn", "[player] no object Ball0", "Level1-1 Transform.parent=LevelCog_0:0",
+			"[audio] play DoorOpening on CogDoor1", "[audio] play BallEnterLock on CogDoor2", "CogGameplayLevelNumLabel UILabel.text=Level 1-2",
+			"Level1-2 Transform.parent=LevelCog_0:1", Shown("Switch3A", "switch_disabled_3.png"));
 	}
 
 	[Fact]

@@ -297,7 +297,7 @@ namespace UnityEngine {
 			if (c is MonoBehaviour mb) StopCoroutines(mb);
 		}
 
-		// One frame: input, Start, Update, animations, coroutines, end of frame.
+		// One frame: input, Start, Update, animations, coroutines, destroys, end of frame, scene loads.
 		internal static void Frame () {
 			Time.Advance();
 			Input.NewFrame();
@@ -313,10 +313,11 @@ namespace UnityEngine {
 				else if (c is ParticleSystem ps) ps.Tick(Time.deltaTime);
 			}
 			RunCoroutines(false);
-			RunCoroutines(true);
+			// As Unity, the frame's destroys are done before it renders and WaitForEndOfFrame resumes.
 			Object[] dead = toDestroy.ToArray();
 			toDestroy.Clear();
 			foreach (Object o in dead) DestroyNow(o);
+			RunCoroutines(true);
 			string[] scenes = toLoad.ToArray();
 			toLoad.Clear();
 			foreach (string s in scenes) SceneFile.Load(s);
