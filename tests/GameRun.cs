@@ -20,6 +20,15 @@ public class GameRun {
 		return this;
 	}
 
+	/// <summary>Commands and lists of commands, in order.</summary>
+	public static string[] Steps (params object[] parts) { return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray(); }
+
+	/// <summary>
+	/// Every switch of level 1-1, then the ball into the lock door and 4 s, past the 3.5 s until the level-complete screen.
+	/// </summary>
+	public static readonly string[] FinishLevel1_1 = { "trigger enter Switch1A Ball0", "trigger enter Switch1B Ball0", "trigger enter StarSwitch1 Ball0",
+		"trigger enter StarSwitch0 Ball0", "trigger enter StarSwitch2 Ball0", "trigger enter Switch2A Ball0", "wait 1", "trigger enter LockDoorTrig Ball0", "wait 4" };
+
 	/// <summary>The command that asks whether a screen's camera script is enabled.</summary>
 	public static string AskScreen (string name) { return "get ScriptContainer " + name + "CameraScript.enabled"; }
 

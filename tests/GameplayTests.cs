@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.GameRun;
 
 namespace Tests;
 
@@ -19,18 +20,13 @@ public class GameplayTests {
 
 	// Title screen, lock 1, cog select, then level 1-(cog + 1); with start, Start is clicked and the ball has landed.
 	static string[] At (int cog, bool start, params object[] then) {
-		var c = new List<string> { "wait 3", "click TitleScreenStartButton", "wait 4", "click LockButton0", "wait 1", "click ComicStripNextButton", "wait 4", "click LevelCog_0:" + cog, "wait 2" };
-		if (start) c.AddRange(new[] { "click CogGameplayStartButton", "wait 3" });
-		foreach (object o in then) c.AddRange(o as string[] ?? new[] { (string)o });
-		return c.ToArray();
+		return Steps(new[] { "wait 3", "click TitleScreenStartButton", "wait 4", "click LockButton0", "wait 1", "click ComicStripNextButton", "wait 4",
+			"click LevelCog_0:" + cog, "wait 2" }, start ? new[] { "click CogGameplayStartButton", "wait 3" } : new string[0], Steps(then));
 	}
 
 	static string[] Flip (string ball, params string[] switches) => switches.Select(s => "trigger enter " + s + " " + ball).ToArray();
 	static string Tex (string name) => "get " + name + " TPMeshTexture.appliedTexture";
 	static string Shown (string name, string texture) => name + " TPMeshTexture.appliedTexture=" + texture;
-	// Every switch of level 1-1, then the ball into the lock door and the 3.5 s until the level-complete screen.
-	static readonly string[] Finish11 = Flip("Ball0", "Switch1A", "Switch1B", "StarSwitch1", "StarSwitch0", "StarSwitch2", "Switch2A")
-		.Concat(new[] { "wait 1", "trigger enter LockDoorTrig Ball0", "wait 4" }).ToArray();
 
 	// Asserts that these whole lines were printed in this order.
 	static void InOrder (string printed, params string[] lines) {
@@ -173,7 +169,7 @@ public class GameplayTests {
 
 	[Fact]
 	public void TheBallInTheLockDoorFinishesTheLevelAndSavesAndReportsIt () {
-		string printed = Run("TutorialShown", 1).Play(At(0, true, Finish11.Take(6).ToArray(), "wait 1.2", "get LevelCog_0:0/CogDoor1 Transform.localPosition",
+		string printed = Run("TutorialShown", 1).Play(At(0, true, FinishLevel1_1.Take(6).ToArray(), "wait 1.2", "get LevelCog_0:0/CogDoor1 Transform.localPosition",
 			"trigger enter LockDoorTrig Ball0", "wait 0.5", "get Ball0 BallScript.ballState", "wait 3.1", "get ScriptContainer LevelCompleteCameraScript.enabled",
 			"get LevelCog_0:0/CogDoor1 Transform.localPosition", "prefs"));
 		InOrder(printed, "LevelCog_0:0/CogDoor1 Transform.localPosition=(-2, 0, 0)", "[audio] play BallEnterLock on CogDoor2", "Ball0 BallScript.ballState=JumpingOut",
@@ -189,7 +185,7 @@ public class GameplayTests {
 	public void ATimeAttackFinishShowsTheTimeAndSavesTheBestTime () {
 		var run = Run("TutorialShown", 1, "TimeAttackMode", 1);
 		for (int i = 0; i < 8; i++) run.Saved("Stars0_" + i, 3);
-		string printed = run.Play(At(0, false, "click CogGameplayTimeAttackButton", "wait 4", "get CogGameplayTimerLabel UILabel.text", Finish11, "wait 2",
+		string printed = run.Play(At(0, false, "click CogGameplayTimeAttackButton", "wait 4", "get CogGameplayTimerLabel UILabel.text", FinishLevel1_1, "wait 2",
 			"get LevelCompleteTimeLabel UILabel.text", "get LevelCompleteTimeIcon UISprite.spriteName", "prefs"));
 		Assert.Matches(@"CogGameplayTimerLabel UILabel.text=%icontime00:01\.\d\d", printed);
 		Assert.Matches(@"logEndOfLevel\(0, 0, 0, true, 2\.\d+, true\)", printed);
@@ -202,10 +198,10 @@ public class GameplayTests {
 
 	[Fact]
 	public void LevelCompleteShowsTheStarsThenRetriesOrGoesToTheNextCog () {
-		string printed = Run("TutorialShown", 1).Play(At(0, true, Finish11, "wait 2", "get LevelCompleteLevelNumLabel UILabel.text",
+		string printed = Run("TutorialShown", 1).Play(At(0, true, FinishLevel1_1, "wait 2", "get LevelCompleteLevelNumLabel UILabel.text",
 			"get LevelCompleteStar0 UISprite.spriteName", "get LevelCompleteStar2 UISprite.spriteName", "get LevelCompleteNextCogLabel UILabel.text",
 			"click RetryButton", "wait 2", "get ScriptContainer CogGameplayCameraScript.enabled", "get LevelCog_0:0 CogInnerScript.levelState", "show Ball0",
-			"get Level1-1 Transform.parent", "click CogGameplayStartButton", "wait 3", Finish11, "click LevelCompleteNextCogButton", "wait 4",
+			"get Level1-1 Transform.parent", "click CogGameplayStartButton", "wait 3", FinishLevel1_1, "click LevelCompleteNextCogButton", "wait 4",
 			"get CogGameplayLevelNumLabel UILabel.text", "get Level1-2 Transform.parent", Tex("Switch3A")));
 		InOrder(printed, "LevelCompleteLevelNumLabel UILabel.text=Level 1-1 complete!", "LevelCompleteStar0 UISprite.spriteName=bigStar",
 			"LevelCompleteStar2 UISprite.spriteName=bigStar", "LevelCompleteNextCogLabel UILabel.text=Next Cog >", "ScriptContainer CogGameplayCameraScript.enabled=true",
@@ -233,10 +229,10 @@ public class GameplayTests {
 	[Theory]
 	[InlineData(false, "click CogGameplayBackButton")]
 	[InlineData(true, "click PauseButton", "wait 0.5", "click PauseMenuMenuButton")]
-	[InlineData(true, "Finish11", "wait 1", "click MenuButton")]
+	[InlineData(true, "FinishLevel1_1", "wait 1", "click MenuButton")]
 	public void LeavingALevelClosesTheFoldingTopAndRemovesTheBall (bool start, params string[] leave) {
 		string printed = Run("TutorialShown", 1).Play(At(0, start, "get LevelCog_0:0 CogFoldingTopScript.currentState",
-			leave.SelectMany(l => l == "Finish11" ? Finish11 : new[] { l }).ToArray(), "wait 0.1", "get LevelCog_0:0 CogFoldingTopScript.currentState",
+			leave.SelectMany(l => l == "FinishLevel1_1" ? FinishLevel1_1 : new[] { l }).ToArray(), "wait 0.1", "get LevelCog_0:0 CogFoldingTopScript.currentState",
 			"wait 2", "get LevelCog_0:0 CogFoldingTopScript.currentState", "get ScriptContainer CogSelectCameraScript.enabled", "show Ball0", "show Ball0Helper"));
 		InOrder(printed, "LevelCog_0:0 CogFoldingTopScript.currentState=Open", "[audio] play FoldingDoorClose on CogDoor2", "LevelCog_0:0 CogFoldingTopScript.currentState=Closing",
 			"LevelCog_0:0 CogFoldingTopScript.currentState=Closed", "ScriptContainer CogSelectCameraScript.enabled=true", "[player] no object Ball0", "[player] no object Ball0Helper");

@@ -32,13 +32,6 @@ public class MenuTests {
 		return new GameRun().Saved("LockSelectIntroShown", 1).Saved("ComicShown", 1).Saved("TutorialShown", 1);
 	}
 
-	/// <summary>
-	/// Commands and lists of commands, in order.
-	/// </summary>
-	static string[] Steps (params object[] parts) {
-		return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-	}
-
 	[Fact]
 	public void TitleScreenOpensItsScreensAndLinks () {
 		string printed = new GameRun().Play("wait 12", "show TitleScreenShopButton", "click TitleScreenFacebookButton",

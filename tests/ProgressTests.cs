@@ -10,11 +10,7 @@ namespace Tests;
 /// </summary>
 public class ProgressTests {
 	static readonly string[] ToLockSelect = { "wait 12", "click TitleScreenStartButton", "wait 14" };
-	static readonly string[] ToCogSelect = Then(ToLockSelect, "click LockButton0", "wait 6", "click ComicStripNextButton", "wait 4");
-	static readonly string[] FinishLevel1_1 = { "trigger enter StarSwitch0 Ball0", "trigger enter Switch1A Ball0", "trigger enter Switch1B Ball0",
-		"trigger enter StarSwitch1 Ball0", "trigger enter Switch2A Ball0", "trigger enter StarSwitch2 Ball0", "wait 1", "trigger enter LockDoorTrig Ball0", "wait 6" };
-
-	static string[] Then (string[] first, params string[] rest) { return first.Concat(rest).ToArray(); }
+	static readonly string[] ToCogSelect = Steps(ToLockSelect, "click LockButton0", "wait 6", "click ComicStripNextButton", "wait 4");
 
 	/// <summary>Saves 3 stars a cog, in order from level 1-1, until the total is reached.</summary>
 	static GameRun Stars (int total, GameRun run = null) {
@@ -50,7 +46,7 @@ public class ProgressTests {
 
 	[Fact]
 	public void ComicStripPlaysItsPanelsOnceAndNextZoomsIntoCogSelect () {
-		string printed = new GameRun().Play(Then(ToLockSelect, "click LockButton0", "wait 7", "get ComicStrip2Move UISprite.alpha",
+		string printed = new GameRun().Play(Steps(ToLockSelect, "click LockButton0", "wait 7", "get ComicStrip2Move UISprite.alpha",
 			"click ComicStripNextButton", "wait 4", AskScreen("CogSelect"), "click CogSelectBackButton", "wait 4",
 			"click LockButton0", "wait 4", AskScreen("ComicStrip"), AskScreen("CogSelect")));
 		Assert.Contains("[audio] play ThiefHmm on Main Camera\n[audio] play NanoHello on Main Camera\n[audio] play NanoIntoVault on Main Camera", printed);
@@ -63,7 +59,7 @@ public class ProgressTests {
 
 	[Fact]
 	public void CogSelectShowsStarsAndStartsOpenCogs () {
-		string printed = Stars(4).Play(Then(ToCogSelect, "get CogSelectStarCountLabel UILabel.text",
+		string printed = Stars(4).Play(Steps(ToCogSelect, "get CogSelectStarCountLabel UILabel.text",
 			"get LevelCog_0:1/NoRotation/CogStarIcon0 UISprite.spriteName", "get LevelCog_0:1/NoRotation/CogStarIcon1 UISprite.spriteName",
 			"get LevelCog_0:3/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:3", AskScreen("CogSelect"),
 			"click LevelCog_0:1", "wait 4", AskScreen("CogGameplay"), "get CogGameplayLevelNumLabel UILabel.text",
@@ -81,7 +77,7 @@ public class ProgressTests {
 
 	[Fact]
 	public void TutorialScreenAnimatesThenNextStartsPlay () {
-		string printed = new GameRun().Play(Then(ToCogSelect, "click LevelCog_0:0", "wait 1.5", "get TutorialFingerLeft UISprite.spriteName",
+		string printed = new GameRun().Play(Steps(ToCogSelect, "click LevelCog_0:0", "wait 1.5", "get TutorialFingerLeft UISprite.spriteName",
 			"get TutorialNextButton Transform.localPosition", "wait 3.5", "get TutorialFingerRight UISprite.spriteName", "wait 2",
 			"get TutorialNextButton Transform.localPosition", "click TutorialNextButton", "wait 1", AskScreen("CogGameplay")));
 		Assert.Contains("TutorialFingerLeft UISprite.spriteName=TutorialFingersDown", printed);
@@ -94,7 +90,7 @@ public class ProgressTests {
 
 	[Fact]
 	public void TimeAttackWithoutTheModeOpensThePurchaseFlow () {
-		string printed = Stars(24).Saved("TutorialShown", 1).Play(Then(ToCogSelect, "click LevelCog_0:0", "wait 4",
+		string printed = Stars(24).Saved("TutorialShown", 1).Play(Steps(ToCogSelect, "click LevelCog_0:0", "wait 4",
 			"get CogGameplayTimeAttackButtonLabel UILabel.text", "click CogGameplayTimeAttackButton", "wait 3",
 			AskScreen("LoadingScreen"), "get LoadingScreenInfoLabel UILabel.text", "prefs"));
 		Assert.Contains("CogGameplayTimeAttackButtonLabel UILabel.text=%cart Time Attack", printed);
@@ -108,9 +104,9 @@ public class ProgressTests {
 	[InlineData(1f, "1")]
 	public void TimeAttackTimesTheRunAgainstTheTargetAndKeepsTheBestTime (float savedBest, string best) {
 		string printed = Stars(24).Saved("TutorialShown", 1).Saved("TimeAttackMode", 1).Saved("BestTime0_0", savedBest)
-			.Play(Then(Then(ToCogSelect, "click LevelCog_0:0", "wait 4", "get CogGameplayTimeAttackButtonLabel UILabel.text",
-			"click CogGameplayTimeAttackButton", "wait 3", "get CogGameplayTargetTimeLabel UILabel.text"), Then(FinishLevel1_1,
-			"get CogGameplayTimerLabel UILabel.text", "prefs")));
+			.Play(Steps(ToCogSelect, "click LevelCog_0:0", "wait 4", "get CogGameplayTimeAttackButtonLabel UILabel.text",
+			"click CogGameplayTimeAttackButton", "wait 3", "get CogGameplayTargetTimeLabel UILabel.text", FinishLevel1_1, "wait 2",
+			"get CogGameplayTimerLabel UILabel.text", "prefs"));
 		Assert.Contains("CogGameplayTimeAttackButtonLabel UILabel.text=Time Attack >", printed);
 		Assert.Contains("CogGameplayTargetTimeLabel UILabel.text=%time00:08.00", printed);
 		Assert.Contains("CogGameplayTimerLabel UILabel.text=%icontime00:01.25", printed);
@@ -119,7 +115,7 @@ public class ProgressTests {
 
 	[Fact]
 	public void TheVaultShowsTotalsAndTogglesMultiball () {
-		string printed = new GameRun().Saved("AllLocksUnlocked", 1).Saved("Stars0_0", 3).Saved("BestTime0_0", 5f).Play(Then(ToLockSelect,
+		string printed = new GameRun().Saved("AllLocksUnlocked", 1).Saved("Stars0_0", 3).Saved("BestTime0_0", 5f).Play(Steps(ToLockSelect,
 			"click LockButtonOpenSafe", "wait 3", "get InsideSafeStarCountLabel UILabel.text", "get InsideSafeTimeTrophyLabel UILabel.text",
 			"get InsideSafeTotalCompletionPercentageLabel UILabel.text", "click InsideSafeMultiballButton", "get InsideSafeMultiballButtonLabel UILabel.text",
 			"click InsideSafeBackButton", "wait 3", AskScreen("LockSelect"), "prefs"));
@@ -140,14 +136,14 @@ public class ProgressTests {
 		if (bought) {
 			run.Saved("AllLocksUnlocked", 1);
 		}
-		string printed = run.Play(Then(ToLockSelect, "get LockInfoLabelSafe UILabel.enabled", "click LockButtonOpenSafe", "wait 3", AskScreen("InsideSafe")));
+		string printed = run.Play(Steps(ToLockSelect, "get LockInfoLabelSafe UILabel.enabled", "click LockButtonOpenSafe", "wait 3", AskScreen("InsideSafe")));
 		Assert.Contains(Screen("InsideSafe", opens), printed);
 		Assert.Contains("LockInfoLabelSafe UILabel.enabled=" + (opens ? "false" : "true"), printed);
 	}
 
 	[Fact]
 	public void SpineAnimationMovesTheBallGuyWhenALevelStarts () {
-		string printed = new GameRun().Saved("TutorialShown", 1).Play(Then(ToCogSelect, "click LevelCog_0:0", "wait 4",
+		string printed = new GameRun().Saved("TutorialShown", 1).Play(Steps(ToCogSelect, "click LevelCog_0:0", "wait 4",
 			"get BallGuy SkeletonAnimation.animationName", "click CogGameplayStartButton", "wait 0.5", "get BallGuy SkeletonAnimation.animationName"));
 		Assert.Contains("BallGuy SkeletonAnimation.animationName=Idle\n", printed);
 		Assert.Contains("BallGuy SkeletonAnimation.animationName=Fold in arms", printed);
@@ -188,7 +184,7 @@ public class ProgressTests {
 		if (bought) {
 			run.Saved("AllLocksUnlocked", 1);
 		}
-		string printed = run.Play(Then(ToLockSelect, "get LockInfoLabel1 UILabel.text", "get ButtonLockIcon1 UISprite.enabled",
+		string printed = run.Play(Steps(ToLockSelect, "get LockInfoLabel1 UILabel.text", "get ButtonLockIcon1 UISprite.enabled",
 			"click LockButton0", "wait 6", "click ComicStripNextButton", "wait 4", "get LevelCog_0:6/NoRotation/LockIcon UISprite.enabled",
 			"get LevelCog_0:6/NoRotation/CogLockInfoLabel UILabel.text", "click LevelCog_0:6", "wait 1", AskScreen("CogGameplay")));
 		Assert.Contains("LockInfoLabel1 UILabel.text=" + (opens ? "*0/24" : "1 more * to unlock"), printed);
@@ -209,7 +205,7 @@ public class ProgressTests {
 	[InlineData(23)]
 	public void TimeTrophiesCountBestTimesWithinTargetOnceTheLayerIsAllThreeStars (int stars) {
 		bool isCounted = stars == 24;
-		string printed = Stars(stars).Saved("BestTime0_0", 8f).Saved("BestTime0_1", 13.5f).Saved("BestTime0_2", 7.9f).Play(Then(ToLockSelect,
+		string printed = Stars(stars).Saved("BestTime0_0", 8f).Saved("BestTime0_1", 13.5f).Saved("BestTime0_2", 7.9f).Play(Steps(ToLockSelect,
 			"get LockSelectStarCountLabel UILabel.text", "get LockSelectTimeTrophyLabel UILabel.enabled", "get LockSelectTimeTrophyLabel UILabel.text",
 			"get LockInfoLabel0 UILabel.text", "click LockButton0", "wait 6", "click ComicStripNextButton", "wait 4",
 			"get CogSelectTimeTrophyLabel UILabel.enabled", "get CogSelectTimeTrophyLabel UILabel.text",
@@ -239,9 +235,9 @@ public class ProgressTests {
 		var run = new GameRun().Saved("TutorialShown", 1).Saved("Stars0_1", 3).Saved("Stars0_2", 3).Saved("Stars0_3", 3).Saved("Stars0_4", 2);
 		string[] counts = { "get LevelCog_0:6/NoRotation/LockIcon UISprite.enabled", "get CogSelectStarCountLabel UILabel.text", "click CogSelectBackButton", "wait 4",
 			"get LockSelectStarCountLabel UILabel.text", "get LockInfoLabel1 UILabel.text" };
-		string printed = run.Play(Then(Then(ToCogSelect, counts), Then(Then(new[] { "click LockButton0", "wait 4", "click LevelCog_0:0", "wait 4",
-			"click CogGameplayStartButton", "wait 3" }, FinishLevel1_1), Then(new[] { "click MenuButton", "wait 4",
-			"get LevelCog_0:0/NoRotation/CogStarIcon2 UISprite.spriteName" }, counts))));
+		string printed = run.Play(Steps(ToCogSelect, counts, "click LockButton0", "wait 4", "click LevelCog_0:0", "wait 4",
+			"click CogGameplayStartButton", "wait 3", FinishLevel1_1, "wait 2", "click MenuButton", "wait 4",
+			"get LevelCog_0:0/NoRotation/CogStarIcon2 UISprite.spriteName", counts));
 		Assert.Contains("LevelCog_0:6/NoRotation/LockIcon UISprite.enabled=true", printed);
 		Assert.Contains("CogSelectStarCountLabel UILabel.text=*11/24", printed);
 		Assert.Contains("LockSelectStarCountLabel UILabel.text=*11/384", printed);
