@@ -20,8 +20,7 @@ namespace UnityEngine {
 				SetParentRaw(value);
 				position = p;
 				rotation = r;
-				Vector3 ps = par == null ? Vector3.one : par.lossyScale;
-				ls = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+				ls = Div(s, par == null ? Vector3.one : par.lossyScale);
 				Engine.Refresh(go);
 			}
 		}
@@ -30,7 +29,8 @@ namespace UnityEngine {
 			par = p;
 			if (p != null) p.kids.Add(this);
 		}
-		static float Div (float a, float b) { return b == 0 ? a : a / b; }
+		// Component-wise; a zero scale leaves the component as it is.
+		static Vector3 Div (Vector3 a, Vector3 b) { return new Vector3(b.x == 0 ? a.x : a.x / b.x, b.y == 0 ? a.y : a.y / b.y, b.z == 0 ? a.z : a.z / b.z); }
 
 		public int childCount { get { return kids.Count; } }
 		public IEnumerator GetEnumerator () { return kids.ToArray().GetEnumerator(); }
@@ -55,8 +55,7 @@ namespace UnityEngine {
 		}
 		public Vector3 InverseTransformPoint (Vector3 p) {
 			if (par != null) p = par.InverseTransformPoint(p);
-			Vector3 v = Quaternion.Inverse(lr) * (p - lp);
-			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+			return Div(Quaternion.Inverse(lr) * (p - lp), ls);
 		}
 
 		public void Rotate (Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
