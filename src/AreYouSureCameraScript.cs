@@ -263,7 +263,7 @@ public class AreYouSureCameraScript : MonoBehaviour {
 		}
 
 		// ESC, Enter/Start on PC OR ESC on Android for the back button (returns to No)
-		if(Input.GetKeyUp(KeyCode.Escape) || ((UICamera.selectedObject == null) && Input.GetKeyUp(KeyCode.Return)) || Input.GetKey(KeyCode.JoystickButton7)) {
+		if(Input.GetKeyUp(KeyCode.Escape) || ((UICamera.selectedObject == null) && Input.GetKeyUp(KeyCode.Return)) || Input.GetKeyUp(KeyCode.JoystickButton7)) {
 			// Only if No button enabled
 			if (GameObject.Find("AreYouSureScreenNoButton").GetComponent<UIButton>().isEnabled) {
 				// This goes through the named button action rather than calling userClickedNo, so

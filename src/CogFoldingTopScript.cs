@@ -24,10 +24,8 @@ public class CogFoldingTopScript : MonoBehaviour {
 				foreach (Transform subChild in child) {
 					if (subChild.gameObject.name.Equals("Mesh")) {
 						cogTop = subChild.gameObject;
+						break;
 					}
-					// Only the first child of CogTop is checked; the mesh is found only if it is
-					// that first child.
-					break;
 				}
 			}
 			for (int i = 0; i < 6; i ++) {
@@ -86,7 +84,7 @@ public class CogFoldingTopScript : MonoBehaviour {
 		if (currentState != CogFoldingTopState.Opening && currentState != CogFoldingTopState.Closing) {
 			return;
 		}
-		bool doColourStuff = false;
+		bool doColourStuff = true;
 		for (int i = 0; i < 6; i ++) {
 			// Each of the six folders points 60 degrees apart around the cog.
 			float angle = i * -60;
@@ -111,10 +109,9 @@ public class CogFoldingTopScript : MonoBehaviour {
 					target = Quaternion.Euler(0, angle, 0 ) * new Vector3(0, 0, distance);
 				}
 				child.localPosition = Vector3.Lerp(child.localPosition, target, Time.deltaTime * 5);
-				// As soon as any single piece is within 0.008 of its target the whole transition
-				// ends, not when every piece has arrived.
-				if (Vector3.Distance (child.localPosition, target) < 0.008f) {
-					doColourStuff = true;
+				// The transition ends once every piece is within 0.008 of its target.
+				if (Vector3.Distance (child.localPosition, target) >= 0.008f) {
+					doColourStuff = false;
 				}
 			}
 		}

@@ -133,16 +133,16 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		ballGuyCamera.SetActive(false);
 		ballGuyCamera.camera.enabled = true;
 		
-		// Filled only while the static array is null, so these lookups run on the first Awake
-		// only. Later instances reuse the stored objects.
-		if (cogRotateButtons == null)
+		// Filled while the static array is null or holds objects destroyed with an earlier load;
+		// otherwise later instances reuse the stored objects.
+		if (cogRotateButtons == null || cogRotateButtons[0] == null)
 		{
 			cogRotateButtons = new GameObject[2];
 			cogRotateButtons[0] = GameObject.Find("CogRotateAnticlockwise");
 			cogRotateButtons[1] = GameObject.Find("CogRotateClockwise");
 		}
 		
-		if (cogRotateButtonBackgrounds == null)
+		if (cogRotateButtonBackgrounds == null || cogRotateButtonBackgrounds[0] == null)
 		{
 			cogRotateButtonBackgrounds = new GameObject[2];
 			cogRotateButtonBackgrounds[0] = GameObject.Find("CogRotateAnticlockwiseBackground");
@@ -868,13 +868,12 @@ public class CogGameplayCameraScript :	MonoBehaviour
 			}
 		}		
 		
-		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7))
+		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7))
 		{            
             string buttonName = null;
             bool isEnabled = false;
 			// Escape or pad button 7 means Back before the ball spawns and Pause afterward, and
-			// only while that button is enabled. The pad button is read with GetKey, so it fires
-			// every frame it is held.
+			// only while that button is enabled. Both fire once, on release.
 			if (cis.getState() == CogInnerScript.LevelState.WaitingForSpawn)
 			{
                 buttonName = "CogGameplayBack";

@@ -384,6 +384,7 @@ public class CogInnerScript : MonoBehaviour
 					++numberOfStarsEarned;
 			}
 			
+			LevelCompleteCameraScript.totalStarsBefore = GameSaveManager.getTotalStarsObtained();
 			GameSaveManager.setNumOfStarsUnlockedInCog(CogGameplayCameraScript.currentLock, currentCog, numberOfStarsEarned);
 			
 			GameSaveManager.saveAll();
@@ -751,23 +752,23 @@ public class CogInnerScript : MonoBehaviour
 				{
 					int numOfBallsInGame = GameObject.FindGameObjectsWithTag("Ball").Length;
 					
-					// A ball is spawned below in both branches. At the cap the timer is pushed out
-					// to 1E12, which makes this the last spawn until the next reset.
+					// Below the cap a ball is spawned. At the cap the timer is pushed out to 1E12,
+					// so nothing spawns until the next reset.
 					if (numOfBallsInGame < cMaxNumOfMultiballs)
 					{
 						timeUntilNextMultiballSpawn = timeBetweenMultiballSpawns;
+						
+						GameObject newBallObj = Instantiate(GameObject.Find("BallHelper")) as GameObject;
+						BallScript newBallScript = newBallObj.GetComponent<BallScript>();
+						newBallScript.BallSetup(CogSelectCameraScript.levelCogs[currentCog].transform, "Ball" + currentCog + ":" + (numOfBallsInGame - 1));
+						newBallScript.enabled = true;
+						newBallScript.SetBallScale(0.3f);
+						newBallScript.SetBallState(BallState.JumpingIn);
 					}
 					else
 					{
 						timeUntilNextMultiballSpawn = 1E12f; // don't spawn a ball now, and set the timer really far in the future
 					}
-					
-					GameObject newBallObj = Instantiate(GameObject.Find("BallHelper")) as GameObject;
-					BallScript newBallScript = newBallObj.GetComponent<BallScript>();
-					newBallScript.BallSetup(CogSelectCameraScript.levelCogs[currentCog].transform, "Ball" + currentCog + ":" + (numOfBallsInGame - 1));
-					newBallScript.enabled = true;
-					newBallScript.SetBallScale(0.3f);
-					newBallScript.SetBallState(BallState.JumpingIn);
 				}
 				
 				timeUntilNextMultiballSpawn -= Time.deltaTime;

@@ -351,7 +351,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 		}
 		
 		// Back is ignored while a camera animation plays, so a transition is never cut short.
-		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)){
+		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7)){
 			if (!Camera.main.animation.isPlaying){
 				GUIButtonActionScript.ForceClick ("CogSelectBack");
 			}

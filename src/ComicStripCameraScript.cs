@@ -144,7 +144,7 @@ public class ComicStripCameraScript : MonoBehaviour {
 		
 		// Escape, joystick button 7, or Return with nothing focused presses Next. This happens
 		// only while Next is enabled and no camera animation plays.
-		if (Input.GetKeyUp(KeyCode.Escape) || (UICamera.selectedObject == null && Input.GetKeyUp(KeyCode.Return) || Input.GetKey(KeyCode.JoystickButton7))){
+		if (Input.GetKeyUp(KeyCode.Escape) || (UICamera.selectedObject == null && Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.JoystickButton7))){
 			if (GameObject.Find("ComicStripNextButton").GetComponent<UIButton>().isEnabled && !Camera.main.animation.isPlaying){
 				GUIButtonActionScript.ForceClick ("ComicStripNext");
 			}

@@ -112,7 +112,7 @@ public class CreditsCameraScript : MonoBehaviour {
 
 		// Escape, joystick button 7, or Return with nothing focused presses Back, whenever Back is
 		// enabled. Unlike the comic, there is no camera-animation check.
-		if (Input.GetKeyUp(KeyCode.Escape) || (UICamera.selectedObject == null && Input.GetKeyUp(KeyCode.Return) || Input.GetKey(KeyCode.JoystickButton7))){
+		if (Input.GetKeyUp(KeyCode.Escape) || (UICamera.selectedObject == null && Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.JoystickButton7))){
 			if (GameObject.Find("CreditsScreenBackButton").GetComponent<UIButton>().isEnabled){
 				GUIButtonActionScript.ForceClick ("CreditsScreenBack");
 			}

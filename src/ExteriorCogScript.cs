@@ -186,7 +186,7 @@ public class ExteriorCogScript : MonoBehaviour
 			}
 		}
 		
-		if (UICamera.selectedObject != null)
+		if (UICamera.selectedObject != null || isHighlighted)
 		{
 			//	Show highlight if this cog is the one being hovered over
 			if (!isHighlighted && UICamera.selectedObject && UICamera.selectedObject.name.Equals (gameObject.name))

@@ -334,6 +334,8 @@ public class GUIButtonActionScript : MonoBehaviour {
 				TweenScale buttonLockTexture = GameObject.Find("ButtonLockIconOpenSafe").GetComponent<TweenScale>();
 				buttonLockTexture.Reset();
 				buttonLockTexture.Play(true);
+				
+				gameObject.GetComponent<UIButton>().isEnabled = true;
 			}
 		} else if (this.buttonId.Equals("LockSelectUnlockEverything")) {
 			SFXControllerScript.instance.playSFX(AudioSFX.ButtonPressed);

@@ -145,7 +145,7 @@ public class InsideSafeCameraScript : MonoBehaviour
 			}
 		}
 		
-		if (Input.GetKeyUp (KeyCode.Escape) || (Input.GetKey (KeyCode.JoystickButton7)))
+		if (Input.GetKeyUp (KeyCode.Escape) || (Input.GetKeyUp (KeyCode.JoystickButton7)))
 		{
 			// Back is ignored while buttons are disabled, which is while the screen is disabled.
 			if (GameObject.Find ("InsideSafeBackButton").GetComponent<UIButton> ().isEnabled)

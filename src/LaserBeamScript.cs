@@ -34,26 +34,26 @@ public class LaserBeamScript : MonoBehaviour
 		GameObject [] blockAs = GameObject.FindGameObjectsWithTag("LaserBlockA");
 		foreach (GameObject blockA in blockAs)
 		{
-			// Contains, not StartsWith or Equals, so index 1 also matches a block named for index
-			// 12; the last match found wins.
-			if (blockA.name.Contains("LaserBlockA_" + beamIndex) )
+			// The index is followed by its underscore, so index 1 does not match a block named for
+			// index 12; the last match found wins.
+			if (blockA.name.Contains("LaserBlockA_" + beamIndex + "_") )
 			{
 				parentBlockA = blockA;	
 				// The on time is the suffix after "LaserBlockA_<index>_", so "LaserBlockA_2_1.5"
 				// gives 1.5 seconds; a name with no numeric suffix makes float.Parse throw.
-				beamOnTime = float.Parse(blockA.name.Replace("LaserBlockA_" + beamIndex + "_", string.Empty));
+				beamOnTime = float.Parse(blockA.name.Replace("LaserBlockA_" + beamIndex + "_", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		
 		GameObject [] blockBs = GameObject.FindGameObjectsWithTag("LaserBlockB");
 		foreach (GameObject blockB in blockBs)
 		{
-			if (blockB.name.Contains("LaserBlockB_" + beamIndex) )
+			if (blockB.name.Contains("LaserBlockB_" + beamIndex + "_") )
 			{
 				parentBlockB = blockB;	
 				// The off time comes from the B block's name the same way, e.g. "LaserBlockB_2_4"
 				// gives 4 seconds.
-				beamOffTime = float.Parse(blockB.name.Replace("LaserBlockB_" + beamIndex + "_", string.Empty));
+				beamOffTime = float.Parse(blockB.name.Replace("LaserBlockB_" + beamIndex + "_", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		

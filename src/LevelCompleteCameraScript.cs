@@ -45,6 +45,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 	public static bool didJustBeatTargetTime = false;
 	public static bool didJustBeatTargetTimeForFirstTime = false;
 	public static bool didntBeatTargetTime = false;
+	public static int totalStarsBefore = 0;
 	
 	private static bool didJustUnlockANewLevel = false;
 	private bool ballGuyHasBeenPosed = false;
@@ -311,7 +312,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			// has this level unlocked some new levels
 			int totalStars = GameSaveManager.getTotalStarsObtained();
 			// Stars held before this level, used to find thresholds crossed only by this result.
-			int oldStars = totalStars - numOfStarsCollected;
+			int oldStars = totalStarsBefore;
 			
 			// Scans 16 locks; index 2 holds the stars a cog needs. A requirement in (oldStars,
 			// totalStars] means this result just unlocked it; e.g. 10 old, 13 total, requirement
@@ -630,7 +631,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			}
 		}
 		
-		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7))
+		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7))
 		{
 			GUIButtonActionScript.ForceClick("LevelCompleteMenu");
 		}
@@ -700,7 +701,9 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			float timeRolledUp = 0;
 			const float cAnimTime = 2f;			
 			
-			if (timeSinceStart <= cAnimTime)
+			// The first frame past 2 seconds still rolls, with Lerp clamped, so the label ends on the
+			// achieved time.
+			if (timeSinceStart - Time.deltaTime <= cAnimTime)
 			{
 				// Counts the shown time up from 0 to the achieved time over 2 seconds, turning red
 				// once it passes the target.

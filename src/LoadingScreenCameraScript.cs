@@ -131,8 +131,7 @@ public class LoadingScreenCameraScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Escape fires on release, but joystick button 7 is read with GetKey and fires on every frame
-	/// it is held.
+	/// Escape and joystick button 7 fire once, on release.
 	/// </summary>
 	void Update() {
 		if (UICamera.selectedObject == null) {
@@ -141,7 +140,7 @@ public class LoadingScreenCameraScript : MonoBehaviour {
 			}
 		}
 
-		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) {
+		if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7)) {
 			GUIButtonActionScript.ForceClick("LoadingScreenCancel");
 		}
 		

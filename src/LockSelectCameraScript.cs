@@ -583,7 +583,7 @@ public class LockSelectCameraScript : MonoBehaviour
 
         // Escape or gamepad button 7 acts as Back, but only if the button is enabled and no camera
         // animation is running.
-        if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7))
+        if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7))
         {
             if (GameObject.Find("LockSelectBackButton").GetComponent<UIButton>().isEnabled && !Camera.main.animation.isPlaying)
             {

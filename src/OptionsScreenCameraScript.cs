@@ -169,7 +169,7 @@ public class OptionsScreenCameraScript : MonoBehaviour
 
 		// The back action runs only while the back button is enabled, which ties it to the screen
 		// being open.
-		if ((Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) &&
+		if ((Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7)) &&
 		    GameObject.Find("OptionsScreenBackButton").GetComponent<UIButton>().isEnabled == true)
 		{
 			GUIButtonActionScript.ForceClick("OptionsScreenBack");

@@ -182,7 +182,7 @@ public class PauseMenuCameraScript : MonoBehaviour
 			}
 		}
 
-		if ((Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) &&
+		if ((Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7)) &&
 		    GameObject.Find("PauseMenuResumeButton").GetComponent<UIButton>().isEnabled == true)
 		{
 			GUIButtonActionScript.ForceClick("PauseMenuResume");

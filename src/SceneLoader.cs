@@ -33,9 +33,8 @@ public class SceneLoader : MonoBehaviour {
     private void Awake() {
         Application.targetFrameRate = 60;
 
-        // Time.time is close to zero during the first Awake, so the seed comes out nearly the same
-        // on every launch.
-        Random.seed = (int) Time.time;
+        // Seeded from the clock, so each launch gets its own random sequence.
+        Random.seed = (int) System.DateTime.Now.Ticks;
 
         Application.LoadLevelAdditive("UIScene");
         Application.LoadLevelAdditive("InnerSafeScene");

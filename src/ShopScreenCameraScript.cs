@@ -160,9 +160,8 @@ public class ShopScreenCameraScript : MonoBehaviour {
             }
         }
 
-        // GetKey on joystick button 7 is true on every frame it is held, unlike GetKeyUp for
-        // Escape, so holding it clicks Back repeatedly.
-        if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKey(KeyCode.JoystickButton7)) {
+        // Escape and joystick button 7 click Back once, on release.
+        if (Input.GetKeyUp(KeyCode.Escape) || Input.GetKeyUp(KeyCode.JoystickButton7)) {
             GUIButtonActionScript.ForceClick("ShopScreenBack");
         }
     }

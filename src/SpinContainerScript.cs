@@ -28,11 +28,10 @@ public class SpinContainerScript : MonoBehaviour {
 
         float tempSpinSpeed = targetSpinSpeed;
         CogInnerScript cis = CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>();
-        // During the door opening, ball jump and completion states the spin drops to half speed.
-        // Completed is already caught here, so the next branch never runs.
+        // During the door opening and ball jump states the spin drops to half speed; once the
+        // level is completed it stops.
         if (cis.getState() == CogInnerScript.LevelState.DoorOpening ||
-            cis.getState() == CogInnerScript.LevelState.BallJumpingOut ||
-            cis.getState() == CogInnerScript.LevelState.Completed) {
+            cis.getState() == CogInnerScript.LevelState.BallJumpingOut) {
             tempSpinSpeed *= 0.5f;
         } else if (cis.getState() == CogInnerScript.LevelState.Completed) {
             tempSpinSpeed = 0;

@@ -327,7 +327,11 @@ public class TitleScreenCameraScript : MonoBehaviour
 			{
 				intensity = Mathf.Sin((progress - 0.25f) * 8f);
 			}
-			safeGirl.renderer.material.color = new Color(intensity, intensity, intensity);
+			// Once the intro is skipped, phase 2 has set her back to white.
+			if (!hasUserSkippedIntro)
+			{
+				safeGirl.renderer.material.color = new Color(intensity, intensity, intensity);
+			}
 			
 			safeGirlStalk.transform.localPosition = position;
 			

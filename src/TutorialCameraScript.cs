@@ -263,7 +263,7 @@ public class TutorialCameraScript : MonoBehaviour
 			// Move back to the game mode select screen
 			if (Input.GetKeyUp(KeyCode.Escape) || 
 				(UICamera.selectedObject == null && Input.GetKeyUp(KeyCode.Return)) || 
-				Input.GetKey(KeyCode.JoystickButton7))
+				Input.GetKeyUp(KeyCode.JoystickButton7))
 			{
 				GUIButtonActionScript.ForceClick("TutorialNext");
 			}

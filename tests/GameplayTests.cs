@@ -133,7 +133,8 @@ public class GameplayTests {
 	public void ALaserOrElectroPanelFrazzlesTheBallAndTheLevelResets () {
 		var laser = Enumerable.Range(0, 8).SelectMany(i => new[] { "get laserBeam1 Renderer.enabled", "trigger stay laserBeam1 Ball1/BallLaserCollider", "get Ball1 BallScript.ballState", "wait 0.5" }).ToArray();
 		var shock = Enumerable.Range(0, 25).SelectMany(i => new[] { "trigger stay ElectroPanel Ball1/BallLaserCollider", "wait 0.017" }).ToArray();
-		string printed = Run("Stars0_0", 1).Play(At(1, true, "wait 1.5", laser, "get LevelCog_0:1 CogInnerScript.levelState", "show Ball1Helper",
+		string bolt = "get ElectricityBolt Transform.localPosition";
+		string printed = Run("Stars0_0", 1).Play(At(1, true, bolt, "wait 1.5", laser, "get LevelCog_0:1 CogInnerScript.levelState", "show Ball1Helper",
 			"click CogGameplayStartButton", "wait 3", shock, "get Ball1 BallScript.ballState", "wait 1.5", "get LevelCog_0:1 CogInnerScript.levelState", "show Ball1"));
 		var hits = Regex.Matches(printed, @"laserBeam1 Renderer.enabled=(\w+)\n(?:\[.*\n)*Ball1 BallScript.ballState=(\w+)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToList();
 		int hit = hits.IndexOf("true Frazzling");
@@ -142,6 +143,8 @@ public class GameplayTests {
 			"[player] no object Ball1Helper", "[audio] play NanoStartShock on Main Camera", "[audio] play LaserHit on Main Camera", "Ball1 BallScript.ballState=Frazzling",
 			"LevelCog_0:1 CogInnerScript.levelState=WaitingForSpawn", "[player] no object Ball1");
 		Assert.Matches("play NanoShocked[01] on Ball1", printed);
+		// Each launch seeds its own random sequence, so the same play puts the first bolt elsewhere.
+		Assert.NotEqual(Vecs(printed, "ElectricityBolt Transform.localPosition")[0], Vecs(Run("Stars0_0", 1).Play(At(1, true, bolt)), "ElectricityBolt Transform.localPosition")[0]);
 	}
 
 	[Fact]
@@ -198,15 +201,18 @@ public class GameplayTests {
 
 	[Fact]
 	public void LevelCompleteShowsTheStarsThenRetriesOrGoesToTheNextCog () {
+		string info = "get LevelCompleteInfoLabel UILabel.enabled";
 		string printed = Run("TutorialShown", 1).Play(At(0, true, FinishLevel1_1, "wait 2", "get LevelCompleteLevelNumLabel UILabel.text",
-			"get LevelCompleteStar0 UISprite.spriteName", "get LevelCompleteStar2 UISprite.spriteName", "get LevelCompleteNextCogLabel UILabel.text",
+			"get LevelCompleteStar0 UISprite.spriteName", "get LevelCompleteStar2 UISprite.spriteName", "get LevelCompleteNextCogLabel UILabel.text", info,
 			"click RetryButton", "wait 2", "get ScriptContainer CogGameplayCameraScript.enabled", "get LevelCog_0:0 CogInnerScript.levelState", "show Ball0",
-			"get Level1-1 Transform.parent", "click CogGameplayStartButton", "wait 3", FinishLevel1_1, "click LevelCompleteNextCogButton", "wait 4",
+			"get Level1-1 Transform.parent", "click CogGameplayStartButton", "wait 3", FinishLevel1_1, info, "click LevelCompleteNextCogButton", "wait 4",
 			"get CogGameplayLevelNumLabel UILabel.text", "get Level1-2 Transform.parent", Tex("Switch3A")));
+		// The first three stars open level 1-2 (it needs 1); the same three again open nothing.
 		InOrder(printed, "LevelCompleteLevelNumLabel UILabel.text=Level 1-1 complete!", "LevelCompleteStar0 UISprite.spriteName=bigStar",
-			"LevelCompleteStar2 UISprite.spriteName=bigStar", "LevelCompleteNextCogLabel UILabel.text=Next Cog >", "ScriptContainer CogGameplayCameraScript.enabled=true",
+			"LevelCompleteStar2 UISprite.spriteName=bigStar", "LevelCompleteNextCogLabel UILabel.text=Next Cog >", "LevelCompleteInfoLabel UILabel.enabled=true",
+			"ScriptContainer CogGameplayCameraScript.enabled=true",
 			"LevelCog_0:0 CogInnerScript.levelState=WaitingForSpawn", "[player] no object Ball0", "Level1-1 Transform.parent=LevelCog_0:0",
-			"[audio] play DoorOpening on CogDoor1", "[audio] play BallEnterLock on CogDoor2", "CogGameplayLevelNumLabel UILabel.text=Level 1-2",
+			"[audio] play DoorOpening on CogDoor1", "[audio] play BallEnterLock on CogDoor2", "LevelCompleteInfoLabel UILabel.enabled=false", "CogGameplayLevelNumLabel UILabel.text=Level 1-2",
 			"Level1-2 Transform.parent=LevelCog_0:1", Shown("Switch3A", "switch_disabled_3.png"));
 	}
 
