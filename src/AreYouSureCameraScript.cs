@@ -70,19 +70,19 @@ public class AreYouSureCameraScript : MonoBehaviour {
 	public static void setMode(AreYouSureMode newMode) {
 		currentMode = newMode;
 		
-		UILabel area_you_sure_label = GameObject.Find("AreYouSureLabel").GetComponent<UILabel>();
+		UILabel are_you_sure_label = GameObject.Find("AreYouSureLabel").GetComponent<UILabel>();
 
 		if (currentMode == AreYouSureMode.QuitTheGame) {
-			area_you_sure_label.text = LocalisedString.loc("Are you sure you want to quit?");
+			are_you_sure_label.text = LocalisedString.loc("Are you sure you want to quit?");
 		}
 		else if (currentMode == AreYouSureMode.ResetSaveGame) {
 			// Warning about losing game data with IAP
-			area_you_sure_label.text = "%CROSS %CROSS %CROSS\n" + LocalisedString.loc("Are you sure you want to reset your save game?") + "\n";
+			are_you_sure_label.text = "%CROSS %CROSS %CROSS\n" + LocalisedString.loc("Are you sure you want to reset your save game?") + "\n";
 			if (PlatformCommunicator.IsRestoreIAPAvailable()) {
-				area_you_sure_label.text += LocalisedString.loc("Warning: you will lose ALL in-game progress. If you've purchased any IAP you'll need to restore previous purchases from the shop. This cannot be undone!");
+				are_you_sure_label.text += LocalisedString.loc("Warning: you will lose ALL in-game progress. If you've purchased any IAP you'll need to restore previous purchases from the shop. This cannot be undone!");
 			}
 			else {
-				area_you_sure_label.text += LocalisedString.loc("Warning: you will lose ALL in-game progress. This cannot be undone!");
+				are_you_sure_label.text += LocalisedString.loc("Warning: you will lose ALL in-game progress. This cannot be undone!");
 			}
 		}
 		else if (currentMode == AreYouSureMode.StarTimerSlowdownPurchase) {
@@ -92,15 +92,15 @@ public class AreYouSureCameraScript : MonoBehaviour {
 			if (!purchase_price.Equals(string.Empty)) {
 				localised_message += " (" + purchase_price + ")";
 			}
-			area_you_sure_label.text = localised_message;
+			are_you_sure_label.text = localised_message;
 		}
 		else if (currentMode == AreYouSureMode.TimeAttackPurchase) {
-			string ADMIRABLE = LocalisedString.loc("Congratulations! You got 3 stars in all cogs in this layer and gained access to Time Attack mode! Can you activate all the switches in the target time?") + LocalisedString.loc("Purchase Time Attack now?");
+			string localised_message = LocalisedString.loc("Congratulations! You got 3 stars in all cogs in this layer and gained access to Time Attack mode! Can you activate all the switches in the target time?") + LocalisedString.loc("Purchase Time Attack now?");
 			var purchase_price = PlatformCommunicator.GetProductPrice("org.calnelia.safecracker.timeattackmode");
 			if (!purchase_price.Equals(string.Empty)) {
-				ADMIRABLE += " (" + purchase_price  + ")";
+				localised_message += " (" + purchase_price  + ")";
 			}
-			area_you_sure_label.text = ADMIRABLE;
+			are_you_sure_label.text = localised_message;
 		}
 		else if (currentMode == AreYouSureMode.LevelPack1Purchase) {
 			string localised_message = LocalisedString.loc("Level Pack %i");
@@ -112,7 +112,7 @@ public class AreYouSureCameraScript : MonoBehaviour {
 			if (!purchase_price.Equals(string.Empty)) {
 				localised_message += " (" + purchase_price + ")";
 			}
-			area_you_sure_label.text = localised_message;
+			are_you_sure_label.text = localised_message;
 		}
 
 		// Star Timer Slowdown and Time Attack have extra images

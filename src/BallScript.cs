@@ -6,7 +6,7 @@ using UnityEngine;
 public class BallScript : MonoBehaviour {
 
 	const float maxBallSpeed = 10;
-	const float maxtimeBeingShocked = 0.3f;
+	const float maxTimeBeingShocked = 0.3f;
 
 	BallState ballState;
 	float timeSwitchedToCurrentState;
@@ -157,7 +157,7 @@ public class BallScript : MonoBehaviour {
 			return;
 		}
 
-		float currentTime = Time.time - timeSwitchedToCurrentState;
+		float timeInCurrentState = Time.time - timeSwitchedToCurrentState;
 		radialLightScript.LightColor = Color.Lerp(radialLightScript.LightColor, new Color (1, 1, 0.3f, 0.025f), Time.deltaTime * 2);
 		float desiredRadius = 0;
 		if (ballState != BallState.Frazzling && 
@@ -203,27 +203,27 @@ public class BallScript : MonoBehaviour {
 		else if (ballState == BallState.Active) {
 			floorHelper.transform.position = transform.position;
 			
-			float echangedMaxBallSpeed = maxBallSpeed;
+			float currentMaxBallSpeed = maxBallSpeed;
 
 			if (gooBlobsSlowingDown > 0) {
 				// While any goo blob overlaps the ball, its top speed drops to 8% (0.8) and spin
 				// decays by 5% per frame.
-				echangedMaxBallSpeed = maxBallSpeed * 0.08f;
+				currentMaxBallSpeed = maxBallSpeed * 0.08f;
 				rigidbody.angularVelocity *= 0.95f;
 			} else if (gooBlobsSlowingDown < 0) {
 				gooBlobsSlowingDown = 0;
 			}
 
-			if (rigidbody.velocity.magnitude > echangedMaxBallSpeed) {
+			if (rigidbody.velocity.magnitude > currentMaxBallSpeed) {
 				Vector3 nextSpeed = rigidbody.velocity;
 				nextSpeed.Normalize();
-				nextSpeed *= echangedMaxBallSpeed;
+				nextSpeed *= currentMaxBallSpeed;
 				rigidbody.velocity = nextSpeed;
 			}
 
 			// Plays StarDrip1 to StarDrip5 in order at 5, 10, 15, 20 and 25 seconds after
 			// activation; relies on those enum values being consecutive.
-			if (miscSFXCounter <= 5 && !GameSaveManager.isMultiballActive() && currentTime > miscSFXCounter * 5) {
+			if (miscSFXCounter <= 5 && !GameSaveManager.isMultiballActive() && timeInCurrentState > miscSFXCounter * 5) {
 				int sfxEnumIndex = (int)AudioSFX.StarDrip1 + miscSFXCounter - 1;
 				SFXControllerScript.instance.playSFX((AudioSFX)sfxEnumIndex, audio);
 				miscSFXCounter++;
@@ -231,7 +231,7 @@ public class BallScript : MonoBehaviour {
 			// Shock time decays each frame; only contact that outpaces the decay beyond 0.3
 			// seconds destroys the ball.
 			if (timeBeingShocked > 0) {
-				if (timeBeingShocked > maxtimeBeingShocked) {
+				if (timeBeingShocked > maxTimeBeingShocked) {
 					// Random.Range with ints excludes the upper bound, so this picks NanoShocked0
 					// or the value right after it.
 					SFXControllerScript.instance.playSFX((AudioSFX)((int)AudioSFX.NanoShocked0 + Random.Range(0, 2)), audio);
@@ -269,7 +269,7 @@ public class BallScript : MonoBehaviour {
 				}
 			}
 			// Waits 1.3 seconds so the shrink and particles can finish before the ball is hidden.
-			if (currentTime > 1.3f) {
+			if (timeInCurrentState > 1.3f) {
 				SetBallState(BallState.Frazzled);
 				if (activeBallCount == 0) {
 					TweenAlpha labelAlpha = GameObject.Find("CogGameplayTargetTimeLabel").GetComponent<TweenAlpha>();

@@ -84,7 +84,7 @@ public class CogFoldingTopScript : MonoBehaviour {
 		if (currentState != CogFoldingTopState.Opening && currentState != CogFoldingTopState.Closing) {
 			return;
 		}
-		bool doColourStuff = true;
+		bool allPiecesInPlace = true;
 		for (int i = 0; i < 6; i ++) {
 			// Each of the six folders points 60 degrees apart around the cog.
 			float angle = i * -60;
@@ -111,11 +111,11 @@ public class CogFoldingTopScript : MonoBehaviour {
 				child.localPosition = Vector3.Lerp(child.localPosition, target, Time.deltaTime * 5);
 				// The transition ends once every piece is within 0.008 of its target.
 				if (Vector3.Distance (child.localPosition, target) >= 0.008f) {
-					doColourStuff = false;
+					allPiecesInPlace = false;
 				}
 			}
 		}
-		if (doColourStuff) {
+		if (allPiecesInPlace) {
 			if (currentState == CogFoldingTopState.Opening) {
 				changeState (CogFoldingTopState.Open);
 			}

@@ -36,8 +36,8 @@ public class CogGameplayCameraScript :	MonoBehaviour
 	private static UISprite starProgressBarBg;
 	private static Transform timerAlertContainer;
 	
-	private float leftArrowFade;
-	private float rightArrowFade;
+	private float leftGradientAlpha;
+	private float rightGradientAlpha;
 	private static UISprite gradientLeft;
 	private static UISprite gradientRight;
 	
@@ -156,11 +156,11 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		float minLimit = 4f / 3f;
 		float maxLimit = 71f / 40f;
 		
-		float leftOffsetMax = 0.585f;
+		float maxOffset = 0.585f;
 		// Shifts the corner headers outward on wider screens. It is 0 at 4:3 and 0.585 at 71:40,
 		// linear between them. At 16:9 (1.7778) it is about 0.589. A screen narrower than 4:3
 		// gives a negative value, which pulls them inward.
-		float offset = (scrRatio - minLimit) * (leftOffsetMax / (maxLimit - minLimit));
+		float offset = (scrRatio - minLimit) * (maxOffset / (maxLimit - minLimit));
 		
 		GameObject g;
 		Vector3 pos;
@@ -178,8 +178,8 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		g.transform.localPosition = pos;
 		
 		// target time banner
-		leftOffsetMax = 0.585f;
-		offset = (scrRatio - minLimit) * (leftOffsetMax / (maxLimit - minLimit));
+		maxOffset = 0.585f;
+		offset = (scrRatio - minLimit) * (maxOffset / (maxLimit - minLimit));
 		
 		g = GameObject.Find("CogGameplayTargetTimeLabel");
 		pos = g.GetComponent<TweenPosition>().to;
@@ -187,8 +187,8 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		g.GetComponent<TweenPosition>().to = pos;
 		
 		// cog rotation buttons
-		leftOffsetMax = 0.45f;
-		offset = (scrRatio - minLimit) * (leftOffsetMax / (maxLimit - minLimit));
+		maxOffset = 0.45f;
+		offset = (scrRatio - minLimit) * (maxOffset / (maxLimit - minLimit));
 		
 		g = GameObject.Find("CogRotateAnticlockwise");
 		pos = g.transform.localPosition;
@@ -201,7 +201,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		g.transform.localPosition = pos;
 		
 		// tutorial labels
-		leftOffsetMax = 158f;
+		maxOffset = 158f;
 		
 		string[] names = new string[]
 		{
@@ -226,7 +226,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		
 		// With 158 as the maximum, the tutorial arrows and labels move by up to 158 units at
 		// 71:40. The sign of each base offset picks the direction.
-		offset = (scrRatio - minLimit) * (leftOffsetMax / (maxLimit - minLimit));
+		offset = (scrRatio - minLimit) * (maxOffset / (maxLimit - minLimit));
 		
 		for (int index = 0; index < names.Length; index++)
 		{
@@ -310,16 +310,16 @@ public class CogGameplayCameraScript :	MonoBehaviour
 			
 			if (timeAttackLabelGo)
 			{
-				UILabel lockedL = timeAttackLabelGo.GetComponent<UILabel>();
+				UILabel timeAttackLabel = timeAttackLabelGo.GetComponent<UILabel>();
 				if (GameSaveManager.isTimeAttackModeUnlocked())
 				{
-					lockedL.text = LocalisedString.loc ("Time Attack") + " >";
+					timeAttackLabel.text = LocalisedString.loc ("Time Attack") + " >";
 				}
 				else
 				{
 					// When the mode is still locked, the label gets the "%cart" prefix instead of
 					// the trailing arrow.
-					lockedL.text = "%cart " + LocalisedString.loc ("Time Attack");
+					timeAttackLabel.text = "%cart " + LocalisedString.loc ("Time Attack");
 				}
 			}
 		}
@@ -1004,11 +1004,11 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		float targetRightAlpha = CogInnerScript.rotationState == 1 ? cGradientOnAlpha : cGradientOffAlpha;
 
 		// calculate fade ins
-		leftArrowFade = Mathf.Lerp(leftArrowFade, targetLeftAlpha, Time.deltaTime * 8f);
-		gradientLeft.color = new Color(1f, 0.85f, 0f, leftArrowFade);
+		leftGradientAlpha = Mathf.Lerp(leftGradientAlpha, targetLeftAlpha, Time.deltaTime * 8f);
+		gradientLeft.color = new Color(1f, 0.85f, 0f, leftGradientAlpha);
 
-		rightArrowFade = Mathf.Lerp(rightArrowFade, targetRightAlpha, Time.deltaTime * 8f);
-		gradientRight.color = new Color(1f, 0.85f, 0f, rightArrowFade);
+		rightGradientAlpha = Mathf.Lerp(rightGradientAlpha, targetRightAlpha, Time.deltaTime * 8f);
+		gradientRight.color = new Color(1f, 0.85f, 0f, rightGradientAlpha);
 		
 		CogSelectCameraScript.rotateBackgroundCogs(0.15f);
 		

@@ -104,7 +104,7 @@ public class CogInnerScript : MonoBehaviour
 	
 	public int numOfStarSwitchesInCurrentLevel;
 	
-	private int hasPlayedExpiredSFX;
+	private int expiredSFXStage;
 	
 	private Light2D doorConeLightScript;
 	private GameObject[] floorCogs;
@@ -228,7 +228,7 @@ public class CogInnerScript : MonoBehaviour
 	/// Inactive again do not remove balls or levels twice.
 	/// </summary>
 	public void changeState(LevelState newState) {
-		bool wasInactiveState = false;
+		bool becameInactive = false;
 		
 		// if we are going to inactive state, remove the balls and stuff
 		if (levelState != LevelState.Inactive && newState == LevelState.Inactive)
@@ -237,7 +237,7 @@ public class CogInnerScript : MonoBehaviour
 			removeLevelObject();
 			StartCoroutine(openFoldingDoors(false, 0));
 			
-			wasInactiveState = true;
+			becameInactive = true;
 		}
 		
 		// update the state
@@ -527,7 +527,7 @@ public class CogInnerScript : MonoBehaviour
 		
 		// When going inactive, children are toggled 2 s later so the folding doors can close
 		// first; otherwise the toggle is immediate.
-		StartCoroutine(toggleCogObjects(levelState != LevelState.Inactive, wasInactiveState ? 2.0f : 0.0f));
+		StartCoroutine(toggleCogObjects(levelState != LevelState.Inactive, becameInactive ? 2.0f : 0.0f));
 	}
 	
 	private IEnumerator toggleCogObjects(bool newState, float delayBeforeToggle = 0.0f)
@@ -608,7 +608,7 @@ public class CogInnerScript : MonoBehaviour
 	// called on level initialisation, or restarting a level
 	public void resetCogForNewGame()
 	{
-		hasPlayedExpiredSFX = 0;
+		expiredSFXStage = 0;
 		
 		// reset stars only when the level has been changed, number of stars that we need to collect should be consistent across lives in the same level
 		for (int i = 0; i < cNumOfStars; i ++)
@@ -688,18 +688,18 @@ public class CogInnerScript : MonoBehaviour
 		//
 		
 		// check if any laser is on to change background colour
-		bool doesAnyLaserExist = false;
+		bool isAnyLaserOn = false;
 		GameObject[] laserBeams = GameObject.FindGameObjectsWithTag("LaserBeam");
 		foreach (GameObject laserBeam in laserBeams)
 		{
 			if (laserBeam.GetComponent<LaserBeamScript>().beamIsOn)
 			{
-				doesAnyLaserExist = true;
+				isAnyLaserOn = true;
 				break;
 			}
 		}
 		
-		Color cameraBgColour = doesAnyLaserExist ? laserCameraBgColour : defaultCameraBgColour;
+		Color cameraBgColour = isAnyLaserOn ? laserCameraBgColour : defaultCameraBgColour;
 		// Lerping by deltaTime × 3 each frame eases the background towards the target colour
 		// instead of snapping to it.
 		Camera.main.camera.backgroundColor = Color.Lerp(Camera.main.camera.backgroundColor, cameraBgColour, Time.deltaTime * 3.0f);
@@ -815,7 +815,7 @@ public class CogInnerScript : MonoBehaviour
 				
 				
 				// user ran out of time for the star
-				if (hasPlayedExpiredSFX == 0 && getGameTimeElapsed() >= starExpiryTime)
+				if (expiredSFXStage == 0 && getGameTimeElapsed() >= starExpiryTime)
 				{
 					// make red cog badge switches blank out
 					bool hasPlayerMessedUpAStar = false;
@@ -838,17 +838,17 @@ public class CogInnerScript : MonoBehaviour
 						SFXControllerScript.instance.playSFX(AudioSFX.StarMissed, null, 1.0f);
 					}
 					
-					hasPlayedExpiredSFX = 1;
+					expiredSFXStage = 1;
 				}
 				
 				// just give a little grace period to make it fair
-				if (hasPlayedExpiredSFX == 1 && getGameTimeElapsed() >= (starExpiryTime + 1.0f))
+				if (expiredSFXStage == 1 && getGameTimeElapsed() >= (starExpiryTime + 1.0f))
 				{
 					// Relies on the enum value after NanoSad1 being the other wrong-level sound.
 					// Random.Range with ints excludes the upper bound, so the offset is 0 or 1.
 					AudioSFX levelWrongSFX = AudioSFX.NanoSad1 + Random.Range(0, 2);
 					SFXControllerScript.instance.playSFX(levelWrongSFX);
-					hasPlayedExpiredSFX = 2;
+					expiredSFXStage = 2;
 				}
 			}
 		}
@@ -1023,8 +1023,8 @@ public class CogInnerScript : MonoBehaviour
 			
 			// Loop volume follows speed, measured before the clamp. 150/700 is about 0.21, and the
 			// 0.25 cap is reached only by speed overshooting the clamp within a frame.
-			float scale = Mathf.Abs(rotationSpeed) / 700.0f;
-			gameObject.audio.volume = Mathf.Clamp(scale, 0.0f, 0.25f);
+			float loopVolume = Mathf.Abs(rotationSpeed) / 700.0f;
+			gameObject.audio.volume = Mathf.Clamp(loopVolume, 0.0f, 0.25f);
 			
 			if ( (rotationSpeed < 0 && levelState == LevelState.TutorialRotateAnticlockwise)
 			  || (rotationSpeed > 0 && levelState == LevelState.TutorialRotateClockwise))
@@ -1057,9 +1057,9 @@ public class CogInnerScript : MonoBehaviour
 		CogSelectCameraScript.levelCogs[currentCog].transform.Rotate(Vector3.up, rotationAmount);
 		
 		
-		foreach (GameObject obj in floorCogs)
+		foreach (GameObject floorCog in floorCogs)
 		{
-			obj.transform.Rotate(Vector3.up, rotationAmount);
+			floorCog.transform.Rotate(Vector3.up, rotationAmount);
 		}
 		
 		// rotate glass in the opposite direction
@@ -1075,11 +1075,11 @@ public class CogInnerScript : MonoBehaviour
 				continue;
 			
 			// check if its a multiple of two or the same as the current cog
-			float direction = (i + currentCogOffset) % 2 == 0 ? rotationAmount : -rotationAmount;
+			float cogRotationAmount = (i + currentCogOffset) % 2 == 0 ? rotationAmount : -rotationAmount;
 			
 			// Uses the same per-frame amount as the active cog, so every cog in the lock moves at
 			// the same rate.
-			CogSelectCameraScript.levelCogs[i].transform.Rotate(Vector3.up, direction);
+			CogSelectCameraScript.levelCogs[i].transform.Rotate(Vector3.up, cogRotationAmount);
 		}
 	}
 	
@@ -1241,8 +1241,8 @@ public class CogInnerScript : MonoBehaviour
 		// switches give 3, 2 switches give 0 which becomes 1, and 30 switches give 9 which becomes
 		// 5. The pressured music starts only when the remaining count equals this value exactly,
 		// so it fires on the one flip that lands on it.
-		int desiredSwitchesRemaingBeforeChange = intClamp((int)(switchList.Count * 0.3f), 1, 5);
-		bool wasAtThreshold = (numOfSwitchesLeftToFlip == desiredSwitchesRemaingBeforeChange);
+		int desiredSwitchesRemainingBeforeChange = intClamp((int)(switchList.Count * 0.3f), 1, 5);
+		bool wasAtThreshold = (numOfSwitchesLeftToFlip == desiredSwitchesRemainingBeforeChange);
 		
 		if (wasAtThreshold)
 			MusicControllerScript.instance.playMusic(AudioMusic.InGamePressured, true);
@@ -1292,11 +1292,11 @@ public class CogInnerScript : MonoBehaviour
 		}
 
 		// remove ball floors too
-		foreach (GameObject ball in GameObject.FindGameObjectsWithTag("BallFloorHelper"))
+		foreach (GameObject ballFloor in GameObject.FindGameObjectsWithTag("BallFloorHelper"))
 		{
 			// The template floor is kept for the same reason as BallHelper.
-			if (!ball.name.Equals("BallFloorHelper")) // skip balls that aren't real balls (helpers)
-				Destroy(ball);
+			if (!ballFloor.name.Equals("BallFloorHelper"))
+				Destroy(ballFloor);
 		}
 	}
 

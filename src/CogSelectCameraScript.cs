@@ -110,12 +110,12 @@ public class CogSelectCameraScript : MonoBehaviour {
 			// example, 8 cogs give 28 pairs. Each clone must have a CogFrame/Mesh1 child with a
 			// rigidbody collider.
 			for (int i = 0; i < levelNumCogs; i++){
-				GameObject cog0Mesh1 = null;
+				GameObject cogMesh1 = null;
 				foreach (Transform child in levelCogs[i].transform){
 					if (child.name.Equals("CogFrame")){
 						foreach (Transform grandChild in child.transform){
 							if (grandChild.name.Equals("Mesh1")){
-								cog0Mesh1 = grandChild.gameObject;
+								cogMesh1 = grandChild.gameObject;
 								break;
 							}
 						}
@@ -128,7 +128,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 						if (child.name.Equals("CogFrame")){
 							foreach (Transform grandChild in child.transform){
 								if (grandChild.name.Equals("Mesh1")){
-									Physics.IgnoreCollision(cog0Mesh1.rigidbody.collider, grandChild.gameObject.rigidbody.collider);
+									Physics.IgnoreCollision(cogMesh1.rigidbody.collider, grandChild.gameObject.rigidbody.collider);
 									break;
 								}
 							}
@@ -195,19 +195,19 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		GameObject.Find("CogSelectStarCountLabel").GetComponent<UILabel>().text = "*" + playerCurrentStarCountForLock + "/" + maxStarCountForLock;
 		
-		bool isTimeAttackEnabledForLastCogOnLock = GameSaveManager.isTimeAttackEnabledForLevel(currentLock, 0);
-		UILabel timeTrophyLabelObj = GameObject.Find("CogSelectTimeTrophyLabel").GetComponent<UILabel>();
-		timeTrophyLabelObj.enabled = isTimeAttackEnabledForLastCogOnLock;
-		if(isTimeAttackEnabledForLastCogOnLock){
-			timeTrophyLabelObj.text = "%time" + GameSaveManager.getPlayerTimeTrophyCountForLock(currentLock) + "/" + LockSelectCameraScript.cNumOfCogsPerLock[currentLock];
+		bool isTimeAttackEnabledForLock = GameSaveManager.isTimeAttackEnabledForLevel(currentLock, 0);
+		UILabel timeTrophyLabel = GameObject.Find("CogSelectTimeTrophyLabel").GetComponent<UILabel>();
+		timeTrophyLabel.enabled = isTimeAttackEnabledForLock;
+		if(isTimeAttackEnabledForLock){
+			timeTrophyLabel.text = "%time" + GameSaveManager.getPlayerTimeTrophyCountForLock(currentLock) + "/" + LockSelectCameraScript.cNumOfCogsPerLock[currentLock];
 		}
 		
-		int lastCogOfLock = LockSelectCameraScript.cNumOfCogsPerLock[currentLock];
+		int numOfCogsInLock = LockSelectCameraScript.cNumOfCogsPerLock[currentLock];
 		GameObject unlockLevelsNowButton = GameObject.Find("CogSelectUnlockLevelsNowButton");
 		// The star threshold is field 2 of the last cog's level info. The paid unlock is offered
 		// only when the store is available, total stars are below that threshold, and the layer is
 		// not already bought.
-		int minimumStarsRequiredToUnlockLock = (int)LevelInfoScript.levelInfo[currentLock, lastCogOfLock - 1, 2];
+		int minimumStarsRequiredToUnlockLock = (int)LevelInfoScript.levelInfo[currentLock, numOfCogsInLock - 1, 2];
 		bool doesPlayerHaveEnoughStars = GameSaveManager.getTotalStarsObtained() >= minimumStarsRequiredToUnlockLock;
 		bool isUnlockNowEnabled = PlatformCommunicator.IsIAPAvailable() && !doesPlayerHaveEnoughStars && !GameSaveManager.isLockInstantUnlocked(currentLock);
 		unlockLevelsNowButton.GetComponent<UIButton>().isEnabled = isUnlockNowEnabled;
@@ -231,9 +231,9 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		// Only the first cog (in order) whose CogLockInfoLabel is enabled keeps its label. Every
 		// later cog's label is turned off and its lock icon moves to z 0.2 instead of 2.2.
-		bool labelIsHack = false;
+		bool hasShownLockInfoLabel = false;
 		float delay = 1.0f;
-		for (int i = 0; i < lastCogOfLock; i++){
+		for (int i = 0; i < numOfCogsInLock; i++){
 			foreach (Transform child in levelCogs[i].transform){
 				if (child.name.Equals("NoRotation") == false){
 					continue;
@@ -247,16 +247,16 @@ public class CogSelectCameraScript : MonoBehaviour {
 				foreach (Transform grandChild in child.transform){
 					if (grandChild.name.Equals("LockIcon")){
 						locPos = grandChild.localPosition;
-						locPos.z = labelIsHack ? 0.2f : 2.2f;
+						locPos.z = hasShownLockInfoLabel ? 0.2f : 2.2f;
 						grandChild.localPosition = locPos;
 					}
 					if (grandChild.name.Equals("CogLockInfoLabel")){
 						UILabel cogLockInfoLabel = grandChild.GetComponent<UILabel>();
-						if (labelIsHack){
+						if (hasShownLockInfoLabel){
 							cogLockInfoLabel.enabled = false;
 						} else {
 							if (cogLockInfoLabel.enabled){
-								labelIsHack = true;
+								hasShownLockInfoLabel = true;
 							}
 						}
 					}
@@ -376,8 +376,8 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		// Lower scroll bound: (cogs − 2) × −cCogMeshWidth − 15. With 8 cogs and a width of 10,
 		// this gives −75.
-		float minScrolloffsetValue = (LockSelectCameraScript.cNumOfCogsPerLock[currentLock] - 2) * -ExteriorCogScript.cCogMeshWidth;
-		minScrolloffsetValue -= 15; // bit of extra leeway to account for expansion
+		float minScrollOffsetValue = (LockSelectCameraScript.cNumOfCogsPerLock[currentLock] - 2) * -ExteriorCogScript.cCogMeshWidth;
+		minScrollOffsetValue -= 15; // bit of extra leeway to account for expansion
 		
 		if (!Input.GetMouseButton(0) && Input.touchCount == 0) {
 			isTouching = false;
@@ -388,7 +388,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 				// 36-pixel move gives 1 unit.
 				float temp = 30.0f / (float)Screen.width;
 				scrollHorzVelocity = (mousePosition.x - lastFrameMousePosition.x) * temp;
-				if (scrollHorzOffset[currentLock] > 0 || scrollHorzOffset[currentLock] < minScrolloffsetValue) {
+				if (scrollHorzOffset[currentLock] > 0 || scrollHorzOffset[currentLock] < minScrollOffsetValue) {
 					// Beyond either bound, drag speed drops to 30% as rubber-banding.
 					scrollHorzVelocity *= 0.3f;
 				}
@@ -402,8 +402,8 @@ public class CogSelectCameraScript : MonoBehaviour {
 			// bound, and velocity decays to 90% per frame.
 			if (scrollHorzOffset[currentLock] > maxScrollOffsetValue) {
 				scrollHorzOffset[currentLock] = Mathf.Lerp(scrollHorzOffset[currentLock], maxScrollOffsetValue, 0.1f);
-			} else if (scrollHorzOffset[currentLock] < minScrolloffsetValue) {
-				scrollHorzOffset[currentLock] = Mathf.Lerp(scrollHorzOffset[currentLock], minScrolloffsetValue, 0.1f);
+			} else if (scrollHorzOffset[currentLock] < minScrollOffsetValue) {
+				scrollHorzOffset[currentLock] = Mathf.Lerp(scrollHorzOffset[currentLock], minScrollOffsetValue, 0.1f);
 			}
 			
 			scrollHorzVelocity *= 0.9f;

@@ -92,18 +92,18 @@ public class ExteriorCogScript : MonoBehaviour
 			}
 			else if (child.name.Equals ("NoRotation"))
 			{
-				foreach (Transform text in child.transform)
+				foreach (Transform noRotationChild in child.transform)
 				{
 					// Same value for every child; read once per child of NoRotation.
-					int starsRecieved = GameSaveManager.getNumOfStarsUnlockedInCog (lockNum, cogNum);
+					int starsReceived = GameSaveManager.getNumOfStarsUnlockedInCog (lockNum, cogNum);
 	
-					if (text.gameObject.name.Equals ("LockIcon"))				//	Lock symbol to indicate a locked cog
+					if (noRotationChild.gameObject.name.Equals ("LockIcon"))				//	Lock symbol to indicate a locked cog
 					{
-						text.GetComponent<UISprite>().enabled = ! thisCogUnlocked;			//  Show lock symbol if this cog is locked
+						noRotationChild.GetComponent<UISprite>().enabled = ! thisCogUnlocked;			//  Show lock symbol if this cog is locked
 					}
-					else if (text.gameObject.name.Equals ("CogLockInfoLabel"))	//	A label to indicate how many more stars are needed to unlock a cog
+					else if (noRotationChild.gameObject.name.Equals ("CogLockInfoLabel"))	//	A label to indicate how many more stars are needed to unlock a cog
 					{
-						UILabel label = text.GetComponent<UILabel>();
+						UILabel label = noRotationChild.GetComponent<UILabel>();
 						label.enabled = ! thisCogUnlocked;
 						label.font = LocalisedString.heavyFont;
 						// Third field of the level info is the star total required; the label
@@ -112,21 +112,21 @@ public class ExteriorCogScript : MonoBehaviour
 							- GameSaveManager.getTotalStarsObtained ();
 						label.text = LocalisedString.loc("%i more * to unlock").Replace ("%i", "" + starsNeeded);
 					}
-					else if (text.gameObject.name.Equals ("CogTimeTrophyIcon"))
+					else if (noRotationChild.gameObject.name.Equals ("CogTimeTrophyIcon"))
 					{
 						//  Trophy icon only shows if timer is enabled
 						bool trophyIconEnabled = thisCogUnlocked && GameSaveManager.isTimeAttackEnabledForLevel (lockNumber, cogNumber);
-						text.GetComponent<UISprite>().enabled = trophyIconEnabled;
+						noRotationChild.GetComponent<UISprite>().enabled = trophyIconEnabled;
 						
 						//  Set trophy icon to hollow or full depending on whether the level has been completed for the target time
 						float levelTime = GameSaveManager.getCogBestTime (lockNumber, cogNumber);
 						float targetTime = LevelInfoScript.levelInfo [lockNumber, cogNumber, 1];
-						text.GetComponent<UISprite>().spriteName =
+						noRotationChild.GetComponent<UISprite>().spriteName =
 							(trophyIconEnabled && levelTime <= targetTime) ? "bigTimeTrophy" : "bigTimeTrophyHollow";
 					}
-					else if (text.gameObject.name.Equals ("NumberLabel"))		//	Number to indicate the level number
+					else if (noRotationChild.gameObject.name.Equals ("NumberLabel"))		//	Number to indicate the level number
 					{
-						UILabel label = text.GetComponent<UILabel>();
+						UILabel label = noRotationChild.GetComponent<UILabel>();
 						label.enabled = thisCogUnlocked;
 						label.text = (lockNumber+1) + "-" + (cogNumber+1);
 					}
@@ -134,13 +134,13 @@ public class ExteriorCogScript : MonoBehaviour
 					{
 						for (int i = 0; i < 3; i++)										//  Top star, bottom left star and bottom right star in the cog
 						{
-							if (text.gameObject.name.Equals ("CogStarIcon" + i))	//	Star icons to display stars received
+							if (noRotationChild.gameObject.name.Equals ("CogStarIcon" + i))	//	Star icons to display stars received
 							{
-								UISprite starIcon = text.GetComponent<UISprite>();
+								UISprite starIcon = noRotationChild.GetComponent<UISprite>();
 								starIcon.enabled = thisCogUnlocked;
 								// Star i is full once the cog has at least i+1 stars, so 2 stars
 								// fills icons 0 and 1.
-								starIcon.spriteName = (starsRecieved >= i + 1) ? "mediumStar" : "mediumStarEmpty";
+								starIcon.spriteName = (starsReceived >= i + 1) ? "mediumStar" : "mediumStarEmpty";
 							}
 						}
 					}

@@ -307,11 +307,11 @@ public class GUIButtonActionScript : MonoBehaviour {
 			} else {
 				SFXControllerScript.instance.playSFX(AudioSFX.ButtonLocked, audio);
 				
-				TweenScale buttonLockTexture = GameObject.Find("ButtonLockIcon" + lockIndex).GetComponent<TweenScale>();
+				TweenScale lockIconTween = GameObject.Find("ButtonLockIcon" + lockIndex).GetComponent<TweenScale>();
 				// Reset before Play so the shake restarts from the beginning on every tap of a
 				// locked lock.
-				buttonLockTexture.Reset();
-				buttonLockTexture.Play(true);
+				lockIconTween.Reset();
+				lockIconTween.Play(true);
 				
 				gameObject.GetComponent<UIButton>().isEnabled = true;
 				return;
@@ -331,9 +331,9 @@ public class GUIButtonActionScript : MonoBehaviour {
 			} else {
 				SFXControllerScript.instance.playSFX(AudioSFX.ButtonLocked, audio);
 				
-				TweenScale buttonLockTexture = GameObject.Find("ButtonLockIconOpenSafe").GetComponent<TweenScale>();
-				buttonLockTexture.Reset();
-				buttonLockTexture.Play(true);
+				TweenScale lockIconTween = GameObject.Find("ButtonLockIconOpenSafe").GetComponent<TweenScale>();
+				lockIconTween.Reset();
+				lockIconTween.Play(true);
 				
 				gameObject.GetComponent<UIButton>().isEnabled = true;
 			}

@@ -97,11 +97,11 @@ public class InsideSafeCameraScript : MonoBehaviour
 		
 		// Each category counts equally, whatever its size. For example, 30 of 60 stars is 50, and
 		// 5 of 20 trophies is 25, giving a total of 37.50%.
-		float p1 = ((float)starsObtain / (float)starsAvail) * 100f;
-		float p2 = ((float)timeObtain / (float)timeAvail) * 100f;
-		float p3 = ((p1 + p2) * 0.5f);
+		float starPercent = ((float)starsObtain / (float)starsAvail) * 100f;
+		float timeTrophyPercent = ((float)timeObtain / (float)timeAvail) * 100f;
+		float totalPercent = ((starPercent + timeTrophyPercent) * 0.5f);
 		// Always two decimals, using the current culture's decimal separator.
-		string p3F = string.Format ("{0:0.00}", p3);
+		string p3F = string.Format ("{0:0.00}", totalPercent);
 		GameObject.Find ("InsideSafeTotalCompletionPercentageLabel").GetComponent<UILabel> ().text = p3F + "%";
 		
 		GameObject panel = GameObject.Find ("InsideSafePanel");

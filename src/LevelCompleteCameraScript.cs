@@ -273,13 +273,13 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		animation.state.ClearTrack(0);		
 		// Animation names are "0 Stars", "1 Star", "2 Star" and "3 Star"; it loops for 2 or more
 		// stars.
-		string stars = numOfStarsCollected + " Star";
+		string animationName = numOfStarsCollected + " Star";
 		if (numOfStarsCollected == 0)
 		{
-			stars += "s";	
+			animationName += "s";	
 		}
 		
-		animation.state.SetAnimation(0, stars, numOfStarsCollected >= 2);
+		animation.state.SetAnimation(0, animationName, numOfStarsCollected >= 2);
 		animation.skeleton.SetToSetupPose();
 		animation.state.TimeScale = 0f;
 		
@@ -293,19 +293,19 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		GameObject infoLabel = GameObject.Find("LevelCompleteInfoLabelContainer");
 		infoLabel.transform.localPosition = infoLabel.GetComponent<TweenPosition>().from;
 
-		UILabel otherLabel = GameObject.Find("LevelCompleteInfoLabel").GetComponent<UILabel>();
-		otherLabel.enabled = (didJustUnlockTimeAttack ||  didJustBeatTargetTimeForFirstTime || didntBeatTargetTime);
+		UILabel infoTextLabel = GameObject.Find("LevelCompleteInfoLabel").GetComponent<UILabel>();
+		infoTextLabel.enabled = (didJustUnlockTimeAttack ||  didJustBeatTargetTimeForFirstTime || didntBeatTargetTime);
 		if (didJustUnlockTimeAttack)
 		{
-			otherLabel.text = "%time " + LocalisedString.loc("Time attack unlocked for Layer %i").Replace("%i", string.Empty + (CogGameplayCameraScript.currentLock+1));
+			infoTextLabel.text = "%time " + LocalisedString.loc("Time attack unlocked for Layer %i").Replace("%i", string.Empty + (CogGameplayCameraScript.currentLock+1));
 		}
 		else if (didJustBeatTargetTimeForFirstTime)
 		{			
-			otherLabel.text = "%hollowtime " + LocalisedString.loc("You beat the target time!");
+			infoTextLabel.text = "%hollowtime " + LocalisedString.loc("You beat the target time!");
 		}
 		else if (didntBeatTargetTime)
 		{			
-			otherLabel.text = "%CROSS " + LocalisedString.loc("You didn't beat the target time");
+			infoTextLabel.text = "%CROSS " + LocalisedString.loc("You didn't beat the target time");
 		}
 		else
 		{
@@ -324,8 +324,8 @@ public class LevelCompleteCameraScript : MonoBehaviour
 					int cogUnlockStarRequired = (int)(LevelInfoScript.levelInfo[i,j,2]);
 					if (cogUnlockStarRequired > oldStars && cogUnlockStarRequired <= totalStars)
 					{
-						otherLabel.enabled = true;
-						otherLabel.text = "%cog " + LocalisedString.loc("You unlocked a new level!");
+						infoTextLabel.enabled = true;
+						infoTextLabel.text = "%cog " + LocalisedString.loc("You unlocked a new level!");
 						didJustUnlockANewLevel = true;
 						break;	
 					}
@@ -391,9 +391,9 @@ public class LevelCompleteCameraScript : MonoBehaviour
 
 			if (didJustBeatTargetTimeForFirstTime)
 			{
-				UILabel otherLabel = GameObject.Find("LevelCompleteInfoLabel").GetComponent<UILabel>();
+				UILabel infoTextLabel = GameObject.Find("LevelCompleteInfoLabel").GetComponent<UILabel>();
 				// The hollow icon becomes the solid one once the label has slid in.
-				otherLabel.text = otherLabel.text.Replace("%hollowtime", "%time");
+				infoTextLabel.text = infoTextLabel.text.Replace("%hollowtime", "%time");
 				GameObject.Find("LevelCompleteInfoLabelParticles").GetComponent<ParticleSystem>().Play();
 			}
 			
@@ -751,8 +751,8 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			if (i != cogInFocus)
 			{
 				// Neighbouring cogs spin opposite ways so they look meshed.
-				bool isEven2 = (i+cogInFocus)%2==0;
-				float rotateAmt = isEven2 ? 0.2f : -0.2f;
+				bool isEven = (i+cogInFocus)%2==0;
+				float rotateAmt = isEven ? 0.2f : -0.2f;
 				CogSelectCameraScript.levelCogs[i].transform.Rotate(Vector3.forward, rotateAmt, Space.World);
 			}
 		}

@@ -289,7 +289,7 @@ public class LockSelectCameraScript : MonoBehaviour
         // Setting up UI star/time trophy counts
         // ------------------------------------------------
 
-        int numOfTotalCogs = 0;
+        int numOfTotalStars = 0;
         int numOfPlayerStars = 0;
         int numOfTotalCogsWithTA = 0;
         int numOfPlayerTimeTrophies = 0;
@@ -299,8 +299,8 @@ public class LockSelectCameraScript : MonoBehaviour
 
         for (int i = 0; i < cNumOfWorlds; i++)
         {
-            int numOfCogsInCurrentWorld = cNumOfCogsPerLock[i] * 3;
-            numOfTotalCogs += numOfCogsInCurrentWorld;
+            int numOfStarsInCurrentWorld = cNumOfCogsPerLock[i] * 3;
+            numOfTotalStars += numOfStarsInCurrentWorld;
             numOfTotalCogsWithTA += cNumOfCogsPerLock[i];
 
             int playerStarForLock = GameSaveManager.getPlayerStarCountForLock(i);
@@ -322,14 +322,14 @@ public class LockSelectCameraScript : MonoBehaviour
                 {
                     // The highlighted background is used only when every star and every time
                     // trophy for the lock has been collected.
-                    child.GetComponent<UISprite>().spriteName = playerStarForLock < numOfCogsInCurrentWorld || !isTAEnabledInCurrentLock || playerTimeTrophyForLock < cNumOfCogsPerLock[i] ? "blueprintButton" : "blueprintButtonOver";
+                    child.GetComponent<UISprite>().spriteName = playerStarForLock < numOfStarsInCurrentWorld || !isTAEnabledInCurrentLock || playerTimeTrophyForLock < cNumOfCogsPerLock[i] ? "blueprintButton" : "blueprintButtonOver";
                     break;
                 }
             }
         }
 
-        UILabel numOfLevelsLabel = GameObject.Find("LockSelectStarCountLabel").GetComponent<UILabel>();
-        numOfLevelsLabel.text = "*" + numOfPlayerStars + "/" + numOfTotalCogs;
+        UILabel starCountLabel = GameObject.Find("LockSelectStarCountLabel").GetComponent<UILabel>();
+        starCountLabel.text = "*" + numOfPlayerStars + "/" + numOfTotalStars;
 
         UILabel taGlobalLabel = GameObject.Find("LockSelectTimeTrophyLabel").GetComponent<UILabel>();
         taGlobalLabel.enabled = isTAEnabled;
@@ -404,8 +404,8 @@ public class LockSelectCameraScript : MonoBehaviour
                 UILabel safeLockInfoLabel = GameObject.Find("LockInfoLabelSafe").GetComponent<UILabel>();
                 safeLockInfoLabel.GetComponent<TweenScale>().Play(true);
 
-                int safeStarRequired = PlatformCommunicator.getIsPremiumVersion() ? LevelInfoScript.safeStarsRequiredToUnlockPremium : LevelInfoScript.safeStarsRequiredToUnlockFreemium;
-                int safeStarsRequired = safeStarRequired - totalStarCount;
+                int safeStarThreshold = PlatformCommunicator.getIsPremiumVersion() ? LevelInfoScript.safeStarsRequiredToUnlockPremium : LevelInfoScript.safeStarsRequiredToUnlockFreemium;
+                int safeStarsRequired = safeStarThreshold - totalStarCount;
                 bool showSafeLockStatus = safeStarsRequired > 0 && !GameSaveManager.areAllLocksInstantUnlocked();
                 safeLockInfoLabel.enabled = showSafeLockStatus;
                 safeLockInfoLabel.text = LocalisedString.loc("%i more * to unlock").Replace("%i", "" + safeStarsRequired);

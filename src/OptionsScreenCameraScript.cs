@@ -92,7 +92,7 @@ public class OptionsScreenCameraScript : MonoBehaviour
 		q = GameObject.Find("OptionsScreenPanel");
 		q.transform.localPosition = Vector3.zero;
 		
-		Vector3 theTwoVectors = Vector3.zero;
+		Vector3 buttonPosition = Vector3.zero;
 
 		GameObject.Find("OptionsScreenMusicButtonLabel").GetComponent<UILabel>().text = (GameSaveManager.isMusicMuted() ? "%CROSS " : "%TICK ")+LocalisedString.loc("Music");
 		GameObject.Find("OptionsScreenSFXButtonLabel").GetComponent<UILabel>().text = (GameSaveManager.isSFXMuted() ? "%CROSS " : "%TICK ")+LocalisedString.loc("Sound Effects");
@@ -100,18 +100,18 @@ public class OptionsScreenCameraScript : MonoBehaviour
 		bool isAvail = PlatformCommunicator.AreAchievementsAvailable();
 		GameObject achievementsButton = GameObject.Find("OptionsScreenAchievementsButton");
 		achievementsButton.GetComponent<UIButton>().isEnabled = isAvail;
-		theTwoVectors = achievementsButton.transform.localPosition;
+		buttonPosition = achievementsButton.transform.localPosition;
 		// Unavailable buttons are disabled and also moved out to x = 400, so neither layout leaves
 		// a dead button in view.
-		theTwoVectors.x = isAvail ? -0.6038297f : 400f;
-		achievementsButton.transform.localPosition = theTwoVectors;
+		buttonPosition.x = isAvail ? -0.6038297f : 400f;
+		achievementsButton.transform.localPosition = buttonPosition;
 		
 		isAvail = PlatformCommunicator.AreLeaderboardsAvailable();
 		GameObject leaderboardsButton = GameObject.Find("OptionsScreenLeaderboardsButton");
 		leaderboardsButton.GetComponent<UIButton>().isEnabled = isAvail;
-		theTwoVectors = leaderboardsButton.transform.localPosition;
-		theTwoVectors.x = isAvail ? 0.5939366f : 400f;
-		leaderboardsButton.transform.localPosition = theTwoVectors;
+		buttonPosition = leaderboardsButton.transform.localPosition;
+		buttonPosition.x = isAvail ? 0.5939366f : 400f;
+		leaderboardsButton.transform.localPosition = buttonPosition;
 		
 
 		

@@ -99,13 +99,13 @@ public class ShopScreenCameraScript : MonoBehaviour {
         uiPanel.transform.localPosition = Vector3.zero;
 
         // Update UILabels based on purchased items.
-        bool adverts = GameSaveManager.haveAdvertsBeenDisabled();
+        bool advertsDisabled = GameSaveManager.haveAdvertsBeenDisabled();
         // The tick prefix has a trailing space, the cart prefix does not, so the label text
         // follows directly after the cart icon.
-        string prefix = adverts ? "%TICK " : "%cart";
+        string prefix = advertsDisabled ? "%TICK " : "%cart";
         GameObject.Find("ShopScreenRemoveAdvertsButtonLabel").GetComponent<UILabel>().text = prefix + LocalisedString.loc("Remove Adverts");
         GameObject adBtn = GameObject.Find("ShopScreenRemoveAdvertsButton");
-        adBtn.GetComponent<UIButton>().isEnabled = !adverts;
+        adBtn.GetComponent<UIButton>().isEnabled = !advertsDisabled;
 
         prefix = "%cart";
         // Star Timer Slowdown is a toggle once bought: a tick when active, a cross when owned but

@@ -26,20 +26,20 @@ public class SpinContainerScript : MonoBehaviour {
             return;
         }
 
-        float tempSpinSpeed = targetSpinSpeed;
+        float newTargetSpeed = targetSpinSpeed;
         CogInnerScript cis = CogSelectCameraScript.levelCogs[CogGameplayCameraScript.currentCog].GetComponent<CogInnerScript>();
         // During the door opening and ball jump states the spin drops to half speed; once the
         // level is completed it stops.
         if (cis.getState() == CogInnerScript.LevelState.DoorOpening ||
             cis.getState() == CogInnerScript.LevelState.BallJumpingOut) {
-            tempSpinSpeed *= 0.5f;
+            newTargetSpeed *= 0.5f;
         } else if (cis.getState() == CogInnerScript.LevelState.Completed) {
-            tempSpinSpeed = 0;
+            newTargetSpeed = 0;
         }
 
         // Eases toward the target at rate deltaTime*4; at 60 fps about 6.7% of the gap closes each
         // frame.
-        currentSpinSpeed = Mathf.Lerp(currentSpinSpeed, tempSpinSpeed, Time.deltaTime * 4);
+        currentSpinSpeed = Mathf.Lerp(currentSpinSpeed, newTargetSpeed, Time.deltaTime * 4);
         transform.Rotate(Vector3.forward, currentSpinSpeed * Time.deltaTime);
 
         bool isPlaying = SFXControllerScript.instance.isPlaying(

@@ -117,11 +117,11 @@ public class SwitchScript: MonoBehaviour {
             if (child.gameObject.name.Equals("BallRadialLight")) {
                 Light2D ballLight = child.GetComponent<Light2D>();
 
-                Color tempCol = new Color(1, 1, 1, 0.25f);
+                Color lightColor = new Color(1, 1, 1, 0.25f);
                 if (canGiveBonusForStarSwitch) {
-                    tempCol = new Color(1, 1, 0, 0.25f);
+                    lightColor = new Color(1, 1, 0, 0.25f);
                 }
-                ballLight.LightColor = tempCol;
+                ballLight.LightColor = lightColor;
 
                 float targetRadius = canGiveBonusForStarSwitch ? 6.5f : 4f;
                 // The ball light radius is only ever increased here, never reduced.
@@ -144,8 +144,8 @@ public class SwitchScript: MonoBehaviour {
         foreach (GameObject curSwitch in GameObject.FindGameObjectsWithTag("Switch")) {
             switches.Add(curSwitch);
         }
-        foreach (GameObject curSwitchS in GameObject.FindGameObjectsWithTag("Switch_Star")) {
-            switches.Add(curSwitchS);
+        foreach (GameObject starSwitch in GameObject.FindGameObjectsWithTag("Switch_Star")) {
+            switches.Add(starSwitch);
         }
 
         // if we are not the first switch

@@ -126,9 +126,9 @@ public class TitleScreenCameraScript : MonoBehaviour
 			if (!GameSaveManager.haveAdvertsBeenDisabled()) { numDealsLeft++; }
 			if (!GameSaveManager.isTimeAttackModeUnlocked()) { numDealsLeft++; }
 
-			UILabel l = GameObject.Find("TitleScreenShopButtonFlashLabel").GetComponent<UILabel>();
-			l.text = " " + numDealsLeft + " ";
-			l.enabled = numDealsLeft > 0;
+			UILabel flashLabel = GameObject.Find("TitleScreenShopButtonFlashLabel").GetComponent<UILabel>();
+			flashLabel.text = " " + numDealsLeft + " ";
+			flashLabel.enabled = numDealsLeft > 0;
 			
 			GameObject.Find("TitleScreenShopButtonFlashBg").GetComponent<UISprite>().enabled = numDealsLeft > 0;
 		}
@@ -394,9 +394,9 @@ public class TitleScreenCameraScript : MonoBehaviour
 		if (!Camera.main.animation.isPlaying)
 		{
 			// Shake the camera around a bit
-			float sinRotationX = 400.4f  + Mathf.Sin(animTimeSoFar) * 0.25f;
+			float swayPositionX = 400.4f  + Mathf.Sin(animTimeSoFar) * 0.25f;
 			Camera.main.GetComponent<CameraAnimationHelper>().cameraTargetPosition
-				= new Vector3(sinRotationX, -4.8f, 25.9f);
+				= new Vector3(swayPositionX, -4.8f, 25.9f);
 		}
 		
 		updateLaserBeams();
