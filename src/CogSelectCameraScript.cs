@@ -338,7 +338,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		// The tutorial is taken only for layer 0 cog 0 with button controls, and only if it has
 		// not been shown before.
-		SceneLoader.changeCameraScript((currentLock == 0 && cogNum == 0 && (int)GameSaveManager.getControlMethod() == (int)CogInnerScript.InputType.Buttons && !GameSaveManager.hasTutorialAlreadyBeenShown())
+		SceneLoader.changeCameraScript((currentLock == 0 && cogNum == 0 && GameSaveManager.getControlMethod() == CogInnerScript.InputType.Buttons && !GameSaveManager.hasTutorialAlreadyBeenShown())
 			? SceneLoader.CameraScript.Tutorial : SceneLoader.CameraScript.CogGameplay);
 	}
 	

@@ -286,7 +286,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		// label
 		string completeString = LocalisedString.loc("Level %i complete!");
 		// Lock and cog are shown 1-based, e.g. lock 0 cog 2 reads as "1-3".
-		completeString = completeString.Replace("%i", string.Empty + ((int)(CogGameplayCameraScript.currentLock+1)) + "-" + (CogGameplayCameraScript.currentCog+1));
+		completeString = completeString.Replace("%i", string.Empty + (CogGameplayCameraScript.currentLock+1) + "-" + (CogGameplayCameraScript.currentCog+1));
 		GameObject.Find("LevelCompleteLevelNumLabel").GetComponent<UILabel>().text = completeString;
 		
 		// info label		

@@ -552,7 +552,7 @@ public class LockSelectCameraScript : MonoBehaviour
             GameObject button = GameObject.Find(buttonName);
             // Buttons hidden or absent in this variant return null from Find and are skipped. Lock
             // buttons are assumed to always exist.
-            if ((bool)button)
+            if (button)
                 button.GetComponent<UIButton>().isEnabled = isEnabled;
         }
 

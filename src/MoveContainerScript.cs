@@ -21,7 +21,7 @@ public class MoveContainerScript : MonoBehaviour
     {
         // The AudioSource is added only when none exists, so one set up in the scene keeps its own
         // settings.
-        if (!(bool)gameObject.GetComponent<AudioSource>())
+        if (!gameObject.GetComponent<AudioSource>())
         {
             AudioSource source = gameObject.AddComponent<AudioSource>();
             source.loop = true;

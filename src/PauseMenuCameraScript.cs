@@ -116,9 +116,7 @@ public class PauseMenuCameraScript : MonoBehaviour
 			fullscreenButton.transform.localPosition = new Vector3(1.2221f,  -0.1322682f, -0.2135972f);
 		}
 
-		// The enum values are compared as ints here and as enums in the other two labels; both
-		// give the same result.
-		GameObject.Find("PauseMenuTouchButtonButtonsLabel").GetComponent<UILabel>().text = ((((int)currInput == (int)CogInnerScript.InputType.Buttons) ? "%TICK " : "%CROSS ") + LocalisedString.loc("Touch") +"\n("+LocalisedString.loc("Buttons")+")");
+		GameObject.Find("PauseMenuTouchButtonButtonsLabel").GetComponent<UILabel>().text = (((currInput == CogInnerScript.InputType.Buttons) ? "%TICK " : "%CROSS ") + LocalisedString.loc("Touch") +"\n("+LocalisedString.loc("Buttons")+")");
 		GameObject.Find("PauseMenuTouchButtonFullscreenLabel").GetComponent<UILabel>().text = ((currInput == CogInnerScript.InputType.FullscreenButtons) ? "%TICK " : "%CROSS ") + LocalisedString.loc("Touch") + "\n(" + LocalisedString.loc("Fullscreen") + ")";
 		
 		GameObject footer = GameObject.Find("PauseMenuFooterContainer");
