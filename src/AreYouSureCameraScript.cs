@@ -229,10 +229,8 @@ public class AreYouSureCameraScript : MonoBehaviour {
 	public void animateOut() {
 
 		// Play the tween animation
-		GameObject uiContentContainer = GameObject.Find("AreYouSureScreenContentContainer");
-		TweenPosition uiContentTween = uiContentContainer.GetComponent<TweenPosition>();
 		// Play(false) runs the tween backwards, towards its from position.
-		uiContentTween.Play(false);
+		GameObject.Find("AreYouSureScreenContentContainer").GetComponent<TweenPosition>().Play(false);
 	}
 
 	// Turn on and off buttons which are animating for reasons

@@ -590,8 +590,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		
 		starProgressBarFg.spriteName = GameSaveManager.isStarTimerSlowdownActive() ? "progressBarFgSlowed" : "progressBarFg";
 		
-		GameObject uiPanel = GameObject.Find("CogGameplayPanel");
-		uiPanel.transform.localPosition = Vector3.zero;
+		GameObject.Find("CogGameplayPanel").transform.localPosition = Vector3.zero;
 		
 		GameObject.Find("CogGameplayTimeTargetContainer").GetComponent<TweenPosition>().Play(true);
 		
@@ -835,9 +834,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		{
 			if (Time.time - sceneStartTime > (ballGuyMiscSFXCounter * 7f))
 			{
-				int baseSFXid = (int)AudioSFX.NanoSpeech1;
-				
-				int nanoSFX = baseSFXid + ballGuyMiscSFXCounter;
+				int nanoSFX = (int)AudioSFX.NanoSpeech1 + ballGuyMiscSFXCounter;
 				
 				SFXControllerScript.instance.playSFX((AudioSFX)nanoSFX, ballGuy.audio, 1f);
 				
@@ -950,8 +947,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 					// only on switches not yet flipped.
 					curFlashObj.renderer.enabled = pct < 0.33f && pct > 0 && parentGo != null && !parentGo.GetComponent<SwitchScript>().isFlipped;
 					
-					Color ssfgColour = new Color(targetSpriteColor.r, targetSpriteColor.g, targetSpriteColor.b, 0.45f);
-					curFlashObj.renderer.material.color = ssfgColour;
+					curFlashObj.renderer.material.color = new Color(targetSpriteColor.r, targetSpriteColor.g, targetSpriteColor.b, 0.45f);
 				}
 			}
 			

@@ -386,8 +386,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 			if (isDragging) {
 				// Pixel delta is scaled by 30 / screen width. On a 1080-pixel-wide screen, a
 				// 36-pixel move gives 1 unit.
-				float temp = 30.0f / (float)Screen.width;
-				scrollHorzVelocity = (mousePosition.x - lastFrameMousePosition.x) * temp;
+				scrollHorzVelocity = (mousePosition.x - lastFrameMousePosition.x) * (30.0f / (float)Screen.width);
 				if (scrollHorzOffset[currentLock] > 0 || scrollHorzOffset[currentLock] < minScrollOffsetValue) {
 					// Beyond either bound, drag speed drops to 30% as rubber-banding.
 					scrollHorzVelocity *= 0.3f;

@@ -47,8 +47,7 @@ public class ComicStripCameraScript : MonoBehaviour {
 	}
 	
 	void animateIn(){
-		CameraAnimationHelper camAnimHelper = Camera.main.GetComponent<CameraAnimationHelper>();
-		camAnimHelper.faderTargetAlpha = 0.8f;
+		Camera.main.GetComponent<CameraAnimationHelper>().faderTargetAlpha = 0.8f;
 
 		GameObject obj = GameObject.Find("ComicStripPanel");
 		obj.transform.localPosition = Vector3.zero;

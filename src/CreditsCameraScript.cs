@@ -70,8 +70,7 @@ public class CreditsCameraScript : MonoBehaviour {
 	}
 	
 	void animateIn(){
-		CameraAnimationHelper camAnimHelper = Camera.main.GetComponent<CameraAnimationHelper>();
-		camAnimHelper.faderTargetAlpha = 0.8f;
+		Camera.main.GetComponent<CameraAnimationHelper>().faderTargetAlpha = 0.8f;
 		
 		uiPanel.transform.localPosition = Vector3.zero;
 		GameObject obj = GameObject.Find("CreditsFooterContainer");
@@ -86,8 +85,7 @@ public class CreditsCameraScript : MonoBehaviour {
 	}
 	
 	public void animateOut(){
-		GameObject obj = GameObject.Find("CreditsFooterContainer");
-		TweenPosition tweenPos = obj.GetComponent<TweenPosition>();
+		TweenPosition tweenPos = GameObject.Find("CreditsFooterContainer").GetComponent<TweenPosition>();
 		tweenPos.Play(false);
 		
 		tweenPos = GameObject.Find("CreditsContentContainer").GetComponent<TweenPosition>();

@@ -101,8 +101,7 @@ public class InsideSafeCameraScript : MonoBehaviour
 		float timeTrophyPercent = ((float)timeObtain / (float)timeAvail) * 100f;
 		float totalPercent = ((starPercent + timeTrophyPercent) * 0.5f);
 		// Always two decimals, using the current culture's decimal separator.
-		string p3F = string.Format ("{0:0.00}", totalPercent);
-		GameObject.Find ("InsideSafeTotalCompletionPercentageLabel").GetComponent<UILabel> ().text = p3F + "%";
+		GameObject.Find ("InsideSafeTotalCompletionPercentageLabel").GetComponent<UILabel> ().text = string.Format ("{0:0.00}", totalPercent) + "%";
 		
 		GameObject panel = GameObject.Find ("InsideSafePanel");
 		panel.transform.localPosition = Vector3.zero;

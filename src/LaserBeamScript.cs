@@ -89,8 +89,7 @@ public class LaserBeamScript : MonoBehaviour
 				// set again on every stay frame.
 				if (other.gameObject.transform.parent.GetComponent<BallScript>().GetBallState() == BallState.Active)
 				{
-					GameObject ballObj = other.gameObject.transform.parent.gameObject;
-					ballObj.GetComponent<BallScript>().SetBallState(BallState.Frazzling);
+					other.gameObject.transform.parent.GetComponent<BallScript>().SetBallState(BallState.Frazzling);
 				}
 			}
 		}
@@ -126,11 +125,10 @@ public class LaserBeamScript : MonoBehaviour
 		
 		Vector3 scale = transform.localScale;
 		float dist = Vector3.Distance(parentBlockA.transform.position, parentBlockB.transform.position);
-		float extents = dist;
 		Vector3 meshSize = GetComponent<MeshFilter>().mesh.bounds.size;
 		// Stretches only x so the mesh spans the gap exactly, e.g. a 6 unit gap over a 2 unit mesh
 		// gives scale 3.
-		scale.x = extents / meshSize.x;
+		scale.x = dist / meshSize.x;
 		transform.localScale = scale;
 		
 		Color col;

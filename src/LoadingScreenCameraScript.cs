@@ -76,8 +76,7 @@ public class LoadingScreenCameraScript : MonoBehaviour {
 			}
 		}
 
-		TweenPosition tween = GameObject.Find("LoadingScreenContentContainer").GetComponent<TweenPosition>();
-		tween.Play(true);
+		GameObject.Find("LoadingScreenContentContainer").GetComponent<TweenPosition>().Play(true);
 
 		// The purchase starts from inside animateIn, so each enable of this script triggers one
 		// platform call.
@@ -98,8 +97,7 @@ public class LoadingScreenCameraScript : MonoBehaviour {
 	}
 
 	void animateOut() {
-		TweenPosition tween = GameObject.Find("LoadingScreenContentContainer").GetComponent<TweenPosition>();
-		tween.Play(false);
+		GameObject.Find("LoadingScreenContentContainer").GetComponent<TweenPosition>().Play(false);
 	}
 	
 	/// <summary>

@@ -7,8 +7,7 @@ public class LockDoorTrigScript : MonoBehaviour {
 		// and every other ball is put in FadingOut, so a second ball entering the trigger cannot
 		// complete the level again.
 		if ((other.tag.Equals("Ball")) && (other.GetComponent<BallScript>().GetBallState() == BallState.Active)) {
-			GameObject[] ballList = GameObject.FindGameObjectsWithTag("Ball");
-			foreach (GameObject thisBall in ballList) {
+			foreach (GameObject thisBall in GameObject.FindGameObjectsWithTag("Ball")) {
 				BallState stateToSet = (thisBall == other.gameObject) ? BallState.InLock : BallState.FadingOut;
 				thisBall.GetComponent<BallScript>().SetBallState(stateToSet);
 			}

@@ -426,8 +426,7 @@ public class LockSelectCameraScript : MonoBehaviour
 
         if (GameSaveManager.hasLockSelectIntroAlreadyBeenShown()) 
         {
-            unlockEverythingButton = GameObject.Find("BlueprintOuterContainer");
-            unlockEverythingButton.GetComponent<TweenPosition>().Play(true);
+            GameObject.Find("BlueprintOuterContainer").GetComponent<TweenPosition>().Play(true);
             SFXControllerScript.instance.playSFX(AudioSFX.BlueprintUnfold, null, 1f);
         }
 

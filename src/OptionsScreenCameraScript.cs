@@ -88,9 +88,7 @@ public class OptionsScreenCameraScript : MonoBehaviour
 		Camera.main.GetComponent<CameraAnimationHelper>().faderTargetAlpha = 0.7f;
 		
 		// Left everything back to being centred
-		GameObject q;
-		q = GameObject.Find("OptionsScreenPanel");
-		q.transform.localPosition = Vector3.zero;
+		GameObject.Find("OptionsScreenPanel").transform.localPosition = Vector3.zero;
 		
 		Vector3 buttonPosition = Vector3.zero;
 

@@ -81,9 +81,7 @@ public class PauseMenuCameraScript : MonoBehaviour
 	void animateIn()
 	{
 		// Left everything back to being centred
-		GameObject q;
-		q = GameObject.Find("PauseMenuPanel");
-		q.transform.localPosition = Vector3.zero;
+		GameObject.Find("PauseMenuPanel").transform.localPosition = Vector3.zero;
 		
 		CogInnerScript.InputType currInput = GameSaveManager.getControlMethod();
 
@@ -126,9 +124,9 @@ public class PauseMenuCameraScript : MonoBehaviour
 		}
 		
 		// Play tweens
-		footer = GameObject.Find("PauseMenuContentContainer");
-		footer.GetComponent<TweenPosition>().Play(true);
-		footer.GetComponent<TweenRotation>().Play(true);
+		GameObject content = GameObject.Find("PauseMenuContentContainer");
+		content.GetComponent<TweenPosition>().Play(true);
+		content.GetComponent<TweenRotation>().Play(true);
 	}
 	
 	public void animateOut()
@@ -140,9 +138,9 @@ public class PauseMenuCameraScript : MonoBehaviour
 		}
 		
 		// Play tweens
-		footer = GameObject.Find("PauseMenuContentContainer");
-		footer.GetComponent<TweenPosition>().Play(false);
-		footer.GetComponent<TweenRotation>().Play(false);
+		GameObject content = GameObject.Find("PauseMenuContentContainer");
+		content.GetComponent<TweenPosition>().Play(false);
+		content.GetComponent<TweenRotation>().Play(false);
 	}
 	
 	void ToggleButtons(bool isEnabled)

@@ -104,8 +104,7 @@ public class ShopScreenCameraScript : MonoBehaviour {
         // follows directly after the cart icon.
         string prefix = advertsDisabled ? "%TICK " : "%cart";
         GameObject.Find("ShopScreenRemoveAdvertsButtonLabel").GetComponent<UILabel>().text = prefix + LocalisedString.loc("Remove Adverts");
-        GameObject adBtn = GameObject.Find("ShopScreenRemoveAdvertsButton");
-        adBtn.GetComponent<UIButton>().isEnabled = !advertsDisabled;
+        GameObject.Find("ShopScreenRemoveAdvertsButton").GetComponent<UIButton>().isEnabled = !advertsDisabled;
 
         prefix = "%cart";
         // Star Timer Slowdown is a toggle once bought: a tick when active, a cross when owned but
@@ -119,8 +118,7 @@ public class ShopScreenCameraScript : MonoBehaviour {
         GameObject.Find("ShopScreenTimeAttackButtonLabel").GetComponent<UILabel>().text = prefix + LocalisedString.loc("Time Attack Mode");
         
         
-        adBtn = GameObject.Find("ShopScreenTimeAttackButton");
-        adBtn.GetComponent<UIButton>().isEnabled = !GameSaveManager.isTimeAttackModeUnlocked();
+        GameObject.Find("ShopScreenTimeAttackButton").GetComponent<UIButton>().isEnabled = !GameSaveManager.isTimeAttackModeUnlocked();
         
         GameObject.Find("ShopScreenButtonsContainer").GetComponent<TweenPosition>().Play(true);
         GameObject.Find("ShopScreenBackContainer").GetComponent<TweenPosition>().Play(true);
