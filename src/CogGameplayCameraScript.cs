@@ -113,10 +113,10 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		gradientRight = GameObject.Find("GradientRight").GetComponent<UISprite>();
 		
 		// find icon objects
-		starIcons = new GameObject[3];
-		starIconParticles = new GameObject[3];
+		starIcons = new GameObject[CogInnerScript.cNumOfStars];
+		starIconParticles = new GameObject[CogInnerScript.cNumOfStars];
 		
-		for (int index = 0; index < 3; index++)
+		for (int index = 0; index < CogInnerScript.cNumOfStars; index++)
 		{
 			starIcons[index] = GameObject.Find("StarIcon" + index);
 			starIconParticles[index] = GameObject.Find("StarIcon" + index + "Particles");
@@ -358,10 +358,10 @@ public class CogGameplayCameraScript :	MonoBehaviour
 			Screen.sleepTimeout = -1;
 			
 			gradientLeft.enabled = true;
-			gradientLeft.alpha = 0;
+			gradientLeft.alpha = cGradientOffAlpha;
 			
 			gradientRight.enabled = true;
-			gradientRight.alpha = 0;
+			gradientRight.alpha = cGradientOffAlpha;
 			
 			// Alert sprites start fully transparent. Update fades them in only in the last third
 			// of the star time.
@@ -423,7 +423,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		GameObject.Find("StarProgressBarBg").GetComponent<UISprite>().enabled = !cis.isTimeAttackEnabled;
 		GameObject.Find("StarProgressBarFg").GetComponent<UISprite>().enabled = !cis.isTimeAttackEnabled;
 		
-		for (int index = 0; index < 3; index++)
+		for (int index = 0; index < CogInnerScript.cNumOfStars; index++)
 		{
 			GameObject.Find("StarIcon" + index).GetComponent<UISprite>().enabled = !cis.isTimeAttackEnabled;
 		}
@@ -576,7 +576,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		if (isTAEnabled)
 		{			
 			// Index 1 of the level info holds the target time for this lock and cog.
-			timeAttackTimeToBeat = LevelInfoScript.levelInfo[currentLock, currentCog, 1];
+			timeAttackTimeToBeat = LevelInfoScript.levelInfo[currentLock, currentCog, (int)LevelInfoScript.LevelInfoOrder.TimeTargetTime];
 			cogGameplayTargetTimeLabel.text = "%time" + getFormattedTime(timeAttackTimeToBeat);
 			timeTargetHasExpired = false;
 			
@@ -733,7 +733,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		
 		int numStarsCollected = 0;
 		
-		for (int id = 0; id < 3; id++)
+		for (int id = 0; id < CogInnerScript.cNumOfStars; id++)
 		{
 			if (cis.starStates[id] == CogInnerScript.StarState.Collected)
 			{
@@ -743,7 +743,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		
 		// Icons at or beyond the collected count are set back to empty and unrotated. Collected
 		// ones keep their state.
-		for(int index = 0; index < 3; index++)
+		for(int index = 0; index < CogInnerScript.cNumOfStars; index++)
 		{
 			if (index + 1 <= numStarsCollected)
 			{
@@ -892,7 +892,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 		{
 			int numCollected = 0;
 			
-			for (int id = 0; id < 3; id++)
+			for (int id = 0; id < CogInnerScript.cNumOfStars; id++)
 			{
 				if (cis.starStates [id] == CogInnerScript.StarState.Collected)
 				{
@@ -911,7 +911,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 			{
 				starProgressBarFg.fillAmount = Mathf.Lerp (starProgressBarFg.fillAmount, pct, Time.deltaTime * 6f);
 				
-				if (numCollected == 3)
+				if (numCollected == CogInnerScript.cNumOfStars)
 				{
 					targetSpriteColor = Color.clear;
 				}
@@ -925,9 +925,9 @@ public class CogGameplayCameraScript :	MonoBehaviour
 				starProgressBarFg.color = Color.Lerp (starProgressBarFg.color, targetSpriteColor, Time.deltaTime * 5f);
 				// The background only fades out once all three stars are collected. Otherwise it
 				// stays white.
-				starProgressBarBg.color = numCollected == 3 ? Color.Lerp (starProgressBarBg.color, targetSpriteColor, Time.deltaTime * 5f) : Color.white;
+				starProgressBarBg.color = numCollected == CogInnerScript.cNumOfStars ? Color.Lerp (starProgressBarBg.color, targetSpriteColor, Time.deltaTime * 5f) : Color.white;
 				
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < CogInnerScript.cNumOfStars; i++)
 				{
 					GameObject curFlashObj = CogInnerScript.starSwitchFlashPool[i];
 					
@@ -956,7 +956,7 @@ public class CogGameplayCameraScript :	MonoBehaviour
 				float vibeClrMod = Mathf.Sin(timeElapsedCur * 15) * 0.3f + 0.7f;
 				
 				// change shield emblem color if in last 1/3 and star is not collected
-				targetSpriteColor = pct < 0.33f && pct > 0 && numCollected < 3 ?
+				targetSpriteColor = pct < 0.33f && pct > 0 && numCollected < CogInnerScript.cNumOfStars ?
 					new Color(vibeClrMod, vibeClrMod, vibeClrMod, 1) : Color.clear;
 				
 				UISprite us = t.GetComponent<UISprite>();

@@ -353,7 +353,7 @@ public class CogInnerScript : MonoBehaviour
 			float gameplayTime = getGameTimeElapsed();
 			
 			// work out whether the player beat the target game time this time around
-			float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock, CogGameplayCameraScript.currentCog, 1];
+			float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock, CogGameplayCameraScript.currentCog, (int)LevelInfoScript.LevelInfoOrder.TimeTargetTime];
 			bool didBeatTargetTime = (gameplayTime <= targetTime);
 			// Must be read before setCogBestTime below stores this run's time. Otherwise the new
 			// time would count as a previous beat, and "first time" could never be true.
@@ -399,7 +399,7 @@ public class CogInnerScript : MonoBehaviour
 			// Achievement handling
 			
 			// triple-star this cog basic
-			if (numberOfStarsEarned >= 3 && !PlatformCommunicator.IsAchievementUnlocked("grp.org.calnelia.safecracker.triplestar"))
+			if (numberOfStarsEarned >= cNumOfStars && !PlatformCommunicator.IsAchievementUnlocked("grp.org.calnelia.safecracker.triplestar"))
 			{
 				PlatformCommunicator.AddAchievementStat("grp.org.calnelia.safecracker.triplestar", 100.0f);
 				PlatformCommunicator.LogAchievementUnlock("grp.org.calnelia.safecracker.triplestar");
@@ -1114,7 +1114,7 @@ public class CogInnerScript : MonoBehaviour
 		newLevel.transform.parent = CogSelectCameraScript.levelCogs[currentCog].transform;
 		// Lays the level flat on the cog and lifts it by cPlayAreaHeight's value of 0.5.
 		newLevel.transform.localEulerAngles = new Vector3(270, 0, 0);
-		newLevel.transform.localPosition = new Vector3(0, 0.5f, 0);
+		newLevel.transform.localPosition = new Vector3(0, cPlayAreaHeight, 0);
 		
 		// add laser beams
 		int laserIndex = -1;
@@ -1173,7 +1173,7 @@ public class CogInnerScript : MonoBehaviour
 		}
 		
 		// set starExpiryTime
-		starExpiryTime = LevelInfoScript.levelInfo[currentLock, currentCog, 0];
+		starExpiryTime = LevelInfoScript.levelInfo[currentLock, currentCog, (int)LevelInfoScript.LevelInfoOrder.StarExpiryTime];
 		// Star timer slowdown triples the limit. For example, 20 s becomes 60 s.
 		if (GameSaveManager.isStarTimerSlowdownActive())
 			starExpiryTime *= 3;

@@ -21,7 +21,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 	static bool isTouching = false;
 	public static bool isDragging = false;
 	public static float scrollHorzVelocity = 0f;
-	public static int[] selectedCog = new int[16];
+	public static int[] selectedCog = new int[LockSelectCameraScript.cNumOfWorlds];
 	static Vector2 lastFrameMousePosition = Vector2.zero;
 	public static bool lastCogWasSelectedByMouse = false;
 	void Awake(){
@@ -32,8 +32,8 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		SetupDefaultLocalisation();
 		
-		scrollHorzOffset = new float[16];
-		for (int i = 0; i < 16; i++) {
+		scrollHorzOffset = new float[LockSelectCameraScript.cNumOfWorlds];
+		for (int i = 0; i < LockSelectCameraScript.cNumOfWorlds; i++) {
 			selectedCog[i] = 0;
 			scrollHorzOffset[i] = 0;
 		}
@@ -191,7 +191,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 		
 		int playerCurrentStarCountForLock = GameSaveManager.getPlayerStarCountForLock(currentLock);
 		// Three stars per cog. For example, 8 cogs give a maximum of 24.
-		int maxStarCountForLock = LockSelectCameraScript.cNumOfCogsPerLock[currentLock] * 3;
+		int maxStarCountForLock = LockSelectCameraScript.cNumOfCogsPerLock[currentLock] * CogInnerScript.cNumOfStars;
 		
 		GameObject.Find("CogSelectStarCountLabel").GetComponent<UILabel>().text = "*" + playerCurrentStarCountForLock + "/" + maxStarCountForLock;
 		
@@ -207,7 +207,7 @@ public class CogSelectCameraScript : MonoBehaviour {
 		// The star threshold is field 2 of the last cog's level info. The paid unlock is offered
 		// only when the store is available, total stars are below that threshold, and the layer is
 		// not already bought.
-		int minimumStarsRequiredToUnlockLock = (int)LevelInfoScript.levelInfo[currentLock, numOfCogsInLock - 1, 2];
+		int minimumStarsRequiredToUnlockLock = (int)LevelInfoScript.levelInfo[currentLock, numOfCogsInLock - 1, (int)LevelInfoScript.LevelInfoOrder.StarsRequiredToUnlock];
 		bool doesPlayerHaveEnoughStars = GameSaveManager.getTotalStarsObtained() >= minimumStarsRequiredToUnlockLock;
 		bool isUnlockNowEnabled = PlatformCommunicator.IsIAPAvailable() && !doesPlayerHaveEnoughStars && !GameSaveManager.isLockInstantUnlocked(currentLock);
 		unlockLevelsNowButton.GetComponent<UIButton>().isEnabled = isUnlockNowEnabled;

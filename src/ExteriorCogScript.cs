@@ -108,7 +108,7 @@ public class ExteriorCogScript : MonoBehaviour
 						label.font = LocalisedString.heavyFont;
 						// Third field of the level info is the star total required; the label
 						// shows required minus total obtained.
-						int starsNeeded = (int) LevelInfoScript.levelInfo [lockNumber, cogNumber, 2] 
+						int starsNeeded = (int) LevelInfoScript.levelInfo [lockNumber, cogNumber, (int)LevelInfoScript.LevelInfoOrder.StarsRequiredToUnlock] 
 							- GameSaveManager.getTotalStarsObtained ();
 						label.text = LocalisedString.loc("%i more * to unlock").Replace ("%i", "" + starsNeeded);
 					}
@@ -120,7 +120,7 @@ public class ExteriorCogScript : MonoBehaviour
 						
 						//  Set trophy icon to hollow or full depending on whether the level has been completed for the target time
 						float levelTime = GameSaveManager.getCogBestTime (lockNumber, cogNumber);
-						float targetTime = LevelInfoScript.levelInfo [lockNumber, cogNumber, 1];
+						float targetTime = LevelInfoScript.levelInfo [lockNumber, cogNumber, (int)LevelInfoScript.LevelInfoOrder.TimeTargetTime];
 						noRotationChild.GetComponent<UISprite>().spriteName =
 							(trophyIconEnabled && levelTime <= targetTime) ? "bigTimeTrophy" : "bigTimeTrophyHollow";
 					}
@@ -132,7 +132,7 @@ public class ExteriorCogScript : MonoBehaviour
 					}
 					else
 					{
-						for (int i = 0; i < 3; i++)										//  Top star, bottom left star and bottom right star in the cog
+						for (int i = 0; i < CogInnerScript.cNumOfStars; i++)										//  Top star, bottom left star and bottom right star in the cog
 						{
 							if (noRotationChild.gameObject.name.Equals ("CogStarIcon" + i))	//	Star icons to display stars received
 							{

@@ -95,7 +95,7 @@ public static class GameSaveManager {
 	public static int getPlayerTimeTrophyCountForLock (int lockNum) {
 		int trophies = 0;
 		for (int i = 0; i < LockSelectCameraScript.cNumOfCogsPerLock[lockNum]; i++) {
-			if (getCogBestTime(lockNum, i) <= LevelInfoScript.levelInfo[lockNum, i, 1]) { trophies++; }
+			if (getCogBestTime(lockNum, i) <= LevelInfoScript.levelInfo[lockNum, i, (int)LevelInfoScript.LevelInfoOrder.TimeTargetTime]) { trophies++; }
 		}
 		return trophies;
 	}
@@ -115,7 +115,7 @@ public static class GameSaveManager {
 	/// </summary>
 	public static bool isCogUnlocked (int lockNum, int cogNum) {
 		bool isAvailable = lockNum < 8 || PlatformCommunicator.getIsPremiumVersion() || isLevelPackUnlocked(lockNum / 8);
-		return isLockInstantUnlocked(lockNum) || (isAvailable && getTotalStarsObtained() >= (int)LevelInfoScript.levelInfo[lockNum, cogNum, 2]);
+		return isLockInstantUnlocked(lockNum) || (isAvailable && getTotalStarsObtained() >= (int)LevelInfoScript.levelInfo[lockNum, cogNum, (int)LevelInfoScript.LevelInfoOrder.StarsRequiredToUnlock]);
 	}
 	/// <summary>A lock opens with its first cog.</summary>
 	public static bool isLockUnlocked (int lockNum) { return isCogUnlocked(lockNum, 0); }

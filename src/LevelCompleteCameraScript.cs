@@ -222,7 +222,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		if (cis.isTimeAttackEnabled)
 		{
 			// Index 1 of the third dimension holds the target time used for time attack.
-			float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock,CogGameplayCameraScript.currentCog,1];			
+			float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock,CogGameplayCameraScript.currentCog,(int)LevelInfoScript.LevelInfoOrder.TimeTargetTime];			
 			ttLabel.text = LocalisedString.loc("Target") + ":" + CogGameplayCameraScript.getFormattedTime(targetTime);
 		}
 		ttLabel.enabled = cis.isTimeAttackEnabled;
@@ -234,7 +234,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		// stars
 		starAnimIndex = 0;
 		numOfStarsCollected = 0;		
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < CogInnerScript.cNumOfStars; ++i)
 		{
 			UISprite star = GameObject.Find("LevelCompleteStar" + i).GetComponent<UISprite>();
 			star.spriteName = "bigStarOutline";
@@ -317,11 +317,11 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			// Scans 16 locks; index 2 holds the stars a cog needs. A requirement in (oldStars,
 			// totalStars] means this result just unlocked it; e.g. 10 old, 13 total, requirement
 			// 12 matches.
-			for (int i = 0; i < 16; ++i)
+			for (int i = 0; i < LockSelectCameraScript.cNumOfWorlds; ++i)
 			{
 				for (int j = 0; j < LockSelectCameraScript.cNumOfCogsPerLock[i]; ++j)
 				{
-					int cogUnlockStarRequired = (int)(LevelInfoScript.levelInfo[i,j,2]);
+					int cogUnlockStarRequired = (int)(LevelInfoScript.levelInfo[i,j,(int)LevelInfoScript.LevelInfoOrder.StarsRequiredToUnlock]);
 					if (cogUnlockStarRequired > oldStars && cogUnlockStarRequired <= totalStars)
 					{
 						infoTextLabel.enabled = true;
@@ -641,7 +641,7 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		if (!cis.isTimeAttackEnabled)
 		{		
 		
-			for (int i = 0; i < 3; ++i)
+			for (int i = 0; i < CogInnerScript.cNumOfStars; ++i)
 			{
 				// Star i is revealed 0.9 + 0.3*i seconds after the screen opens, and only in
 				// order, through starAnimIndex.
@@ -699,17 +699,16 @@ public class LevelCompleteCameraScript : MonoBehaviour
 		{
 			// 2 secs roll for the time attack thingummy		
 			float timeRolledUp = 0;
-			const float cAnimTime = 2f;			
 			
 			// The first frame past 2 seconds still rolls, with Lerp clamped, so the label ends on the
 			// achieved time.
-			if (timeSinceStart - Time.deltaTime <= cAnimTime)
+			if (timeSinceStart - Time.deltaTime <= timeAttackCountupTime)
 			{
 				// Counts the shown time up from 0 to the achieved time over 2 seconds, turning red
 				// once it passes the target.
-				timeRolledUp = Mathf.Lerp(0, timeAttackTimeAchieved, timeSinceStart/cAnimTime);
+				timeRolledUp = Mathf.Lerp(0, timeAttackTimeAchieved, timeSinceStart/timeAttackCountupTime);
 				timeLabel.text = CogGameplayCameraScript.getFormattedTime(timeRolledUp);				
-				float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock,CogGameplayCameraScript.currentCog,1];
+				float targetTime = LevelInfoScript.levelInfo[CogGameplayCameraScript.currentLock,CogGameplayCameraScript.currentCog,(int)LevelInfoScript.LevelInfoOrder.TimeTargetTime];
 				timeLabel.color = timeRolledUp <= targetTime ? Color.white : Color.red;
 			}			
 			else if (starAnimIndex == 0)

@@ -299,7 +299,7 @@ public class LockSelectCameraScript : MonoBehaviour
 
         for (int i = 0; i < cNumOfWorlds; i++)
         {
-            int numOfStarsInCurrentWorld = cNumOfCogsPerLock[i] * 3;
+            int numOfStarsInCurrentWorld = cNumOfCogsPerLock[i] * CogInnerScript.cNumOfStars;
             numOfTotalStars += numOfStarsInCurrentWorld;
             numOfTotalCogsWithTA += cNumOfCogsPerLock[i];
 
@@ -378,7 +378,7 @@ public class LockSelectCameraScript : MonoBehaviour
             {
                 // levelInfo[i, 0, 2] holds the total star count needed for lock i. For example, 40
                 // required with 25 collected gives "15 more".
-                int starsRequired = (int)LevelInfoScript.levelInfo[i, 0, 2] - totalStarCount;
+                int starsRequired = (int)LevelInfoScript.levelInfo[i, 0, (int)LevelInfoScript.LevelInfoOrder.StarsRequiredToUnlock] - totalStarCount;
                 lockInfoLabel.enabled = starsRequired > 0;
                 lockInfoLabel.text = LocalisedString.loc("%i more * to unlock").Replace("%i", "" + starsRequired);
             }
@@ -386,7 +386,7 @@ public class LockSelectCameraScript : MonoBehaviour
             {
                 lockInfoLabel.enabled = isCurrentLockUnlocked;
 
-                string starStatus = "*" + GameSaveManager.getPlayerStarCountForLock(i) + "/" + cNumOfCogsPerLock[i] * 3;
+                string starStatus = "*" + GameSaveManager.getPlayerStarCountForLock(i) + "/" + cNumOfCogsPerLock[i] * CogInnerScript.cNumOfStars;
                 bool isTAEnabledInCurrentLock = GameSaveManager.isTimeAttackEnabledForLevel(i, 0) && isCurrentLockUnlocked;
                 if (isTAEnabledInCurrentLock)
                 {
@@ -399,7 +399,7 @@ public class LockSelectCameraScript : MonoBehaviour
             // ------------------------------------------
             // Safe (with special case behaviour)
             // ------------------------------------------
-            if (i == 15)
+            if (i == cNumOfWorlds - 1)
             {
                 UILabel safeLockInfoLabel = GameObject.Find("LockInfoLabelSafe").GetComponent<UILabel>();
                 safeLockInfoLabel.GetComponent<TweenScale>().Play(true);

@@ -85,7 +85,7 @@ public class SwitchScript: MonoBehaviour {
             cog.starStates[starOrder] = CogInnerScript.StarState.Collected;
 
             int numStarsGained = 0;
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < CogInnerScript.cNumOfStars; i++) {
                 if (cog.starStates[i] == CogInnerScript.StarState.Collected) {
                     numStarsGained++;
                 }
