@@ -96,8 +96,8 @@ public class CameraAnimationHelper : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Public methods below appear to be animation event targets; both skip their work when the
-	/// lock screen was reached from cog select.
+	/// The two methods below are animation events of the lock select to cog select clip; both skip
+	/// their work when the lock screen was reached from cog select.
 	/// </summary>
 	public void LockSelectStartFadingToBlack () {
 		if (LockSelectCameraScript.isComingFromCogSelect) return;

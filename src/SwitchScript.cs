@@ -57,8 +57,7 @@ public class SwitchScript: MonoBehaviour {
     }
 
     private void Start() {
-        // Levels above 4 are clamped to 4, presumably because textures exist only for levels up to
-        // 4.
+        // Levels above 4 are clamped to 4.
         if (switchLevel > 4) switchLevel = 4;
         // Recorded before starSwitchOutOfTime retags the switch to "Switch", so the expired star
         // texture can still be chosen afterwards.
