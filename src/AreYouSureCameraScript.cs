@@ -241,8 +241,8 @@ public class AreYouSureCameraScript : MonoBehaviour {
 			"AreYouSureScreenNoButton"
 		};
 		
-		foreach (string name in buttonList) {
-			UIButton button = GameObject.Find(name).GetComponent<UIButton>();
+		foreach (string buttonName in buttonList) {
+			UIButton button = GameObject.Find(buttonName).GetComponent<UIButton>();
 			// The buttons are disabled in OnDisable, and Update checks isEnabled on the No button,
 			// so Escape cannot fire No while the dialog is going away.
 			button.isEnabled = isEnabled;

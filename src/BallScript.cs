@@ -102,13 +102,13 @@ public class BallScript : MonoBehaviour {
 			rigidbody.constraints = RigidbodyConstraints.FreezeAll;
 			rigidbody.isKinematic = true;
 		}
-		ballMesh.renderer.enabled = (ballState == BallState.WaitingForSpawn || ballState == BallState.Frazzled) ? false : true;
+		ballMesh.renderer.enabled = !(ballState == BallState.WaitingForSpawn || ballState == BallState.Frazzled);
 		if (radialLightScript) {
 			radialLightScript.enabled = (QualitySettings.GetQualityLevel() > 0 &&
 				!(ballState == BallState.JumpingIn ||
 				ballState == BallState.JumpingOut || 
 				ballState == BallState.WaitingForSpawn ||
-				GameSaveManager.isMultiballActive())) ? true : false;
+				GameSaveManager.isMultiballActive()));
 		}
 		// The shared BallHelper is never destroyed, since cloned balls copy it in Awake.
 		if (floorHelper && !gameObject.name.Equals("BallHelper")) {

@@ -21,10 +21,10 @@ public class BouncerScript : MonoBehaviour {
 
 	void OnCollisionEnter (Collision collision) {
 		if (collision.collider.tag.Equals("Ball")) {
-			Vector3 speed = collision.collider.transform.position - transform.position;
-			speed.Normalize();
-			speed *= bounceForce;
-			collision.collider.rigidbody.AddForceAtPosition(speed, collision.collider.transform.position);
+			Vector3 force = collision.collider.transform.position - transform.position;
+			force.Normalize();
+			force *= bounceForce;
+			collision.collider.rigidbody.AddForceAtPosition(force, collision.collider.transform.position);
 			// Squash shape; Update lerps back to the scale read in Awake.
 			transform.localScale = new Vector3(0.16f, 1, 0.16f);
 			StartCoroutine(showBounceTexture());

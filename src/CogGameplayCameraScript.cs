@@ -683,9 +683,9 @@ public class CogGameplayCameraScript :	MonoBehaviour
 			"CogRotateClockwise"
 		};
 		
-		foreach (string name in buttonNames)
+		foreach (string buttonName in buttonNames)
 		{
-			GameObject buttonGo = GameObject.Find(name);
+			GameObject buttonGo = GameObject.Find(buttonName);
 			
 			// Buttons not present in the scene are skipped.
 			if (buttonGo)

@@ -42,9 +42,9 @@ public class ExteriorCogScript : MonoBehaviour
 		}
 	}
 	
-	void changeAndroidShaders (Transform obj)
+	void changeAndroidShaders (Transform root)
 	{
-		foreach (Transform child in obj)
+		foreach (Transform child in root)
 		{
 			changeAndroidShaders (child);
 			// Recursion runs before this check, so children of renderer-less objects are still
@@ -165,9 +165,9 @@ public class ExteriorCogScript : MonoBehaviour
 		{
 			return;
 		}
-		float maxRotationSpeed = 0.25f;
+		float targetRotationSpeed = 0.25f;
 		// Speed eases toward 0.25 degrees per frame, so a changed speed settles back smoothly.
-		currentRotationSpeed = Mathf.Lerp (currentRotationSpeed, maxRotationSpeed, Time.deltaTime * 2f);
+		currentRotationSpeed = Mathf.Lerp (currentRotationSpeed, targetRotationSpeed, Time.deltaTime * 2f);
 		float rotationSpeed = currentRotationSpeed;
 		// Even cogs turn the opposite way to odd cogs, like meshed gears.
 		if (cogNumber % 2 == 0)
@@ -214,9 +214,9 @@ public class ExteriorCogScript : MonoBehaviour
 		}
 	
 		// Save state is re-read on click rather than using the value cached at setup.
-		bool thisCogUnlocked = GameSaveManager.isCogUnlocked (lockNumber, cogNumber);
+		bool isUnlockedNow = GameSaveManager.isCogUnlocked (lockNumber, cogNumber);
 	
-		if (thisCogUnlocked)
+		if (isUnlockedNow)
 		{
 			foreach (Transform child in transform)
 			{

@@ -124,9 +124,9 @@ public class InsideSafeCameraScript : MonoBehaviour
 	private void ToggleButtons (bool isEnabled)
 	{
 		string[] buttonNames = {"InsideSafeBackButton", "InsideSafeMultiballButton"};
-		foreach (string name in buttonNames)
+		foreach (string buttonName in buttonNames)
 		{
-			GameObject.Find (name).GetComponent<UIButton> ().isEnabled = isEnabled;
+			GameObject.Find (buttonName).GetComponent<UIButton> ().isEnabled = isEnabled;
 		}
 	}
 	

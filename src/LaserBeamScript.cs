@@ -178,7 +178,7 @@ public class LaserBeamScript : MonoBehaviour
 		
 		// One cycle is beamOnTime + beamOffTime long: with 3 and 3, the beam is on for 0 to 3
 		// seconds and off until just past 6, then the timer restarts.
-		beamIsOn = timeSinceFiring <= beamOnTime ? true : false;
+		beamIsOn = timeSinceFiring <= beamOnTime;
 		
 		if (timeSinceFiring > (beamOnTime + beamOffTime))
 		{

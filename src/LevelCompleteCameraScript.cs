@@ -610,9 +610,9 @@ public class LevelCompleteCameraScript : MonoBehaviour
 			"LevelCompleteIAPButton"
 		};
 		
-		foreach (string name in buttonNames)
+		foreach (string buttonName in buttonNames)
 		{
-			GameObject btn = GameObject.Find(name);
+			GameObject btn = GameObject.Find(buttonName);
 			btn.GetComponent<UIButton>().isEnabled = isEnabled;
 		}
 	}

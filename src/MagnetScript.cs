@@ -19,7 +19,7 @@ public class MagnetScript : MonoBehaviour
     private GameObject magnetRingSolid;
     private GameObject magnetRingDotted;
 
-    private float magnetRadius;
+    private float ringStartScale;
 
     void Awake()
     {
@@ -36,7 +36,7 @@ public class MagnetScript : MonoBehaviour
         }
         // The ring's starting scale is 1.7 times the trigger radius. On each pulse it shrinks from
         // there towards 0.8.
-        magnetRadius = GetComponent<SphereCollider>().radius * 1.7f;
+        ringStartScale = GetComponent<SphereCollider>().radius * 1.7f;
     }
 
     // ------------------------------------------------------------------------------------------------
@@ -79,7 +79,7 @@ public class MagnetScript : MonoBehaviour
             // alpha. This makes the pulse repeat while the magnet is on.
             if (magnetRingSolid.transform.localScale.x <= sizeToStopAt.x * 1.05f)
             {
-                magnetRingSolid.transform.localScale = new Vector3(magnetRadius, 1f, magnetRadius);
+                magnetRingSolid.transform.localScale = new Vector3(ringStartScale, 1f, ringStartScale);
                 magnetRingSolid.renderer.material.color = new Color(1f, 1f, 1f, 0f);
             }
             else
@@ -118,7 +118,7 @@ public class MagnetScript : MonoBehaviour
 
         // On for the first magnetOnTime seconds of each cycle. With 3 s and 3 s, the timer
         // restarts after 6 s.
-        magnetIsOn = timeSinceLastFire <= magnetOnTime ? true : false;
+        magnetIsOn = timeSinceLastFire <= magnetOnTime;
 
         if (timeSinceLastFire > magnetOnTime + magnetOffTime)
             lastMagnetFireTime = Time.time;
@@ -129,7 +129,7 @@ public class MagnetScript : MonoBehaviour
         {
             tex.texture = "MagnetActivated.png";
             tex.applayUV();
-            magnetRingDotted.transform.localScale = magnetRingSolid.transform.localScale = new Vector3(magnetRadius, 1f, magnetRadius);
+            magnetRingDotted.transform.localScale = magnetRingSolid.transform.localScale = new Vector3(ringStartScale, 1f, ringStartScale);
             magnetRingDotted.renderer.material.color = magnetRingSolid.renderer.material.color = new Color(1f, 1f, 1f, 0f);
         }
         else if (wasMagnetOn && !magnetIsOn)

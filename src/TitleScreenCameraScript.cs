@@ -58,11 +58,11 @@ public class TitleScreenCameraScript : MonoBehaviour
 		isGoingToOptionsScreen = false;
 
 		// Outgame BG
-		GameObject g = GameObject.Find("GameSceneBg");
+		GameObject background = GameObject.Find("GameSceneBg");
 		// Background width follows the aspect ratio with a 20% margin. For example, at 16:9 and a
 		// z scale of 10, x = 10 * 1.778 * 1.2 ≈ 21.3.
 		float ratio = (float)Screen.width / (float)Screen.height;
-		g.transform.localScale = new Vector3(g.transform.localScale.z * ratio * 1.2f, 1, g.transform.localScale.z);	
+		background.transform.localScale = new Vector3(background.transform.localScale.z * ratio * 1.2f, 1, background.transform.localScale.z);	
 
 		bool isLanguageChinese = Localization.instance.currentLanguage.Equals("Chinese");
 		GameObject calneliaButton = GameObject.Find("TitleScreenCalneliaButton");
@@ -100,8 +100,7 @@ public class TitleScreenCameraScript : MonoBehaviour
 		uiPanel.SetActive(true);
 		ToggleButtons(true);
 		
-		GameObject go = GameObject.Find("BgCogsContainer");
-		go.transform.position = new Vector3(500f, 500f, 500f);
+		GameObject.Find("BgCogsContainer").transform.position = new Vector3(500f, 500f, 500f);
 		
 		bool isIAPAvailable = PlatformCommunicator.IsIAPAvailable();
 
