@@ -6,7 +6,7 @@ using static Tests.GameRun;
 namespace Tests;
 
 /// <summary>
-/// Playing levels 1-1 and 1-2 (jobs 10 to 16) through the player. There is no physics engine: the
+/// Playing levels 1-1 and 1-2 through the player. There is no physics engine: the
 /// ball's contacts are given by `trigger` (the message goes to the switch, door or element, with the
 /// ball, or its BallLaserCollider child, as the other collider) and `collide`.
 /// </summary>
