@@ -1242,9 +1242,9 @@ public class CogInnerScript : MonoBehaviour
 		// 5. The pressured music starts only when the remaining count equals this value exactly,
 		// so it fires on the one flip that lands on it.
 		int desiredSwitchesRemainingBeforeChange = intClamp((int)(switchList.Count * 0.3f), 1, 5);
-		bool wasAtThreshold = (numOfSwitchesLeftToFlip == desiredSwitchesRemainingBeforeChange);
+		bool isAtThreshold = (numOfSwitchesLeftToFlip == desiredSwitchesRemainingBeforeChange);
 		
-		if (wasAtThreshold)
+		if (isAtThreshold)
 			MusicControllerScript.instance.playMusic(AudioMusic.InGamePressured, true);
 		
 		// no switches left, go to completed state

@@ -583,11 +583,11 @@ public class LevelCompleteCameraScript : MonoBehaviour
 
 		// check if we should present the star timer slowdown screen
 		bool isIapAvailable = PlatformCommunicator.IsIAPAvailable();
-		bool isStarTimerSlowdownEnabled = GameSaveManager.hasStarTimerSlowdown();
+		bool hasStarTimerSlowdown = GameSaveManager.hasStarTimerSlowdown();
 		
 		// Every third retry of the session offers the timer slowdown purchase instead of retrying,
 		// if it is not owned and purchases are available.
-		if (false == isStarTimerSlowdownEnabled && isIapAvailable &&
+		if (false == hasStarTimerSlowdown && isIapAvailable &&
 			numOfTimesRetryButtonHasBeenPressedThisSession % 3 == 0)
 		{
 			CogGameplayCameraScript.ballGuy.GetComponent<TweenPosition>().Play(false);

@@ -356,10 +356,10 @@ public class LockSelectCameraScript : MonoBehaviour
             // Lock 0 has no padlock icon, so the lookup starts at 1.
             if (i > 0)
             {
-                GameObject lockBg = GameObject.Find("ButtonLockIcon" + i);
-                lockBg.GetComponent<UISprite>().enabled = !isCurrentLockUnlocked;
+                GameObject lockIcon = GameObject.Find("ButtonLockIcon" + i);
+                lockIcon.GetComponent<UISprite>().enabled = !isCurrentLockUnlocked;
                 if (!isCurrentLockUnlocked)
-                    lockBg.GetComponent<TweenScale>().Play(true);
+                    lockIcon.GetComponent<TweenScale>().Play(true);
             }
 
             UILabel lockInfoLabel = GameObject.Find("LockInfoLabel" + i).GetComponent<UILabel>();
@@ -410,10 +410,10 @@ public class LockSelectCameraScript : MonoBehaviour
                 safeLockInfoLabel.enabled = showSafeLockStatus;
                 safeLockInfoLabel.text = LocalisedString.loc("%i more * to unlock").Replace("%i", "" + safeStarsRequired);
                 
-                GameObject safeLockBg = GameObject.Find("ButtonLockIconOpenSafe");
-                safeLockBg.GetComponent<UISprite>().enabled = showSafeLockStatus;
+                GameObject safeLockIcon = GameObject.Find("ButtonLockIconOpenSafe");
+                safeLockIcon.GetComponent<UISprite>().enabled = showSafeLockStatus;
                 if (showSafeLockStatus)
-                    safeLockBg.GetComponent<TweenScale>().Play(true);
+                    safeLockIcon.GetComponent<TweenScale>().Play(true);
             }
 
             hasPreviousLockBeenUnlocked = isCurrentLockUnlocked;
